@@ -7,4 +7,5 @@ if ! command -v mono >/dev/null || ! command -v xvkbd >/dev/null || ! command -v
     DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb xauth libgdiplus xvkbd iputils-ping libasound2 gcc
 fi
 dotnet build src/ZendeRio.csproj
+dotnet build stubs/SqlServer/SqlServer.csproj
 stubs/winapi/build.sh

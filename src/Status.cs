@@ -23,14 +23,22 @@ namespace ZendeRio
             string sucelje = Wlan.Sucelje();
             lblWiFi.Text = sucelje != null ? "WiFi: spojen (" + sucelje + ")" : "WiFi: nije spojen";
             lblServer.Text = "Server " + Prijava.RServer + (Wlan.ServerDostupan(Prijava.RServer) ? ": dostupan" : ": nedostupan");
-            PowerStatus baterija = SystemInformation.PowerStatus;
-            if (baterija.BatteryChargeStatus.HasFlag(BatteryChargeStatus.NoSystemBattery) || baterija.BatteryChargeStatus == BatteryChargeStatus.Unknown)
+            try
             {
-                lblBaterija.Text = "Baterija: nema baterije";
+                PowerStatus baterija = SystemInformation.PowerStatus;
+                if (baterija.BatteryChargeStatus.HasFlag(BatteryChargeStatus.NoSystemBattery) || baterija.BatteryChargeStatus == BatteryChargeStatus.Unknown)
+                {
+                    lblBaterija.Text = "Baterija: nema baterije";
+                }
+                else
+                {
+                    lblBaterija.Text = "Baterija: " + (int)(baterija.BatteryLifePercent * 100) + " %" + (baterija.PowerLineStatus == PowerLineStatus.Online ? ", puni se" : "");
+                }
             }
-            else
+            catch (NotImplementedException)
             {
-                lblBaterija.Text = "Baterija: " + (int)(baterija.BatteryLifePercent * 100) + " %" + (baterija.PowerLineStatus == PowerLineStatus.Online ? ", puni se" : "");
+                // mono na Linuxu ne zna stanje baterije
+                lblBaterija.Text = "Baterija: nepoznato";
             }
         }
 

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZendeRio.Tests
+{
+    /// <summary>
+    /// Okolina testova: postavke programa (configOvSkl.ini u $HOME, koji test.sh postavlja na privremenu mapu)
+    /// i zamjena za SQL Server sa svježom mapom podataka na 127.0.0.2.
+    /// </summary>
+    public class Okolina : IDisposable
+    {
+        public static string Korijen;
+        readonly Process server;
+        readonly string podaci;
+
+        public Okolina()
+        {
+            Korijen = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(Korijen, "sql", "BAZA.sql"))) Korijen = Path.GetDirectoryName(Korijen);
+            var postavke = File.ReadAllLines(Path.Combine(Korijen, "src", "configOvSkl.ini")).Select(l => l.Replace("127.0.0.1", "127.0.0.2"));
+            File.WriteAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\configOvSkl.ini", postavke);
+            podaci = Path.Combine(Path.GetTempPath(), "zenderio-sql-" + Guid.NewGuid().ToString("N"));
+            server = Process.Start(new ProcessStartInfo("dotnet",
+                $"\"{Path.Combine(Korijen, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll")}\" --address 127.0.0.2 --data \"{podaci}\" --scripts \"{Path.Combine(Korijen, "sql")}\"")
+            { UseShellExecute = false });
+            for (int i = 0; ; i++)
+            {
+                try { using (new TcpClient("127.0.0.2", 1433)) break; }
+                catch (SocketException) when (i < 300) { Thread.Sleep(100); }
+            }
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+            server.WaitForExit();
+            Directory.Delete(podaci, true);
+        }
+    }
+
+    [CollectionDefinition("ZendeRio")]
+    public class ZendeRioKolekcija : ICollectionFixture<Okolina> { }
+
+    /// <summary>Pokreće tijelo testa u vlastitoj STA niti s WinForms porukama, kao program.</summary>
+    public static class Ui
+    {
+        public static void Run(Action<Dijalozi> tijelo, params string[] odgovori)
+        {
+            Exception greska = null;
+            var nit = new Thread(() =>
+            {
+                using (var d = new Dijalozi(odgovori))
+                {
+                    try { tijelo(d); }
+                    catch (Exception e) { greska = e; }
+                }
+                foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose();
+            });
+            nit.SetApartmentState(ApartmentState.STA);
+            nit.Start();
+            if (!nit.Join(120000)) throw new TimeoutException("Test nije završio za 2 minute.");
+            if (greska != null) ExceptionDispatchInfo.Capture(greska).Throw();
+        }
+
+        public static void Cekaj(Func<bool> uvjet)
+        {
+            var kraj = DateTime.Now.AddSeconds(60);
+            while (!uvjet())
+            {
+                if (DateTime.Now > kraj) throw new TimeoutException("Uvjet nije ispunjen za 60 sekundi.");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        public static T Polje<T>(object o, string ime) =>
+            (T)o.GetType().GetField(ime, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+        public static object Pozovi(object o, string ime, params object[] argumenti) =>
+            o.GetType().GetMethod(ime, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, argumenti);
+
+        public static void Klik(object forma, string ime) => Pozovi(forma, ime, null, EventArgs.Empty);
+
+        public static void Tipka(object forma, string ime, Keys tipka) => Pozovi(forma, ime, null, new KeyEventArgs(tipka));
+    }
+
+    /// <summary>
+    /// Odgovara na modalne prozore (MSG, Prompt, PromptDel, fltPretraga, PWR) iz WinForms timera i bilježi njihove tekstove.
+    /// MSG se zatvara; ostalima se pritišće gumb sa sljedećim tekstom iz reda odgovora ("trazi:X" upisuje X u pretragu).
+    /// </summary>
+    public class Dijalozi : IDisposable
+    {
+        public readonly List<string> Poruke = new List<string>();
+        readonly Queue<string> odgovori;
+        readonly HashSet<Form> vidjeni = new HashSet<Form>();
+        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+
+        public Dijalozi(IEnumerable<string> odgovori)
+        {
+            this.odgovori = new Queue<string>(odgovori);
+            timer.Tick += delegate { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !vidjeni.Contains(f)).ToList()) Odgovori(f); };
+            timer.Start();
+        }
+
+        public void Dodaj(params string[] novi) { foreach (var o in novi) odgovori.Enqueue(o); }
+
+        public string Zadnja => Poruke.LastOrDefault() ?? "";
+
+        static IEnumerable<Control> Sve(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Sve(x)));
+
+        void Odgovori(Form f)
+        {
+            vidjeni.Add(f);
+            var kontrole = Sve(f).ToList();
+            var gumbi = kontrole.OfType<Button>().ToList();
+            Poruke.Add(string.Join(" | ", kontrole.Where(c => c is Label || c is TextBox).Select(c => c.Text).Where(t => t != "")));
+            var zatvori = gumbi.FirstOrDefault(b => b.Text == "Zatvori poruku");
+            if (zatvori != null) { zatvori.PerformClick(); return; }
+            if (odgovori.Count == 0) { f.Close(); return; }
+            var odgovor = odgovori.Dequeue();
+            if (odgovor.StartsWith("trazi:"))
+            {
+                kontrole.OfType<TextBox>().First().Text = odgovor.Substring(6);
+                gumbi.First().PerformClick();
+                return;
+            }
+            gumbi.First(b => b.Text == odgovor).PerformClick();
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            timer.Dispose();
+        }
+    }
+
+    /// <summary>Upiti za provjeru stanja baza kroz isti SQL Server kao i program.</summary>
+    public static class Baza
+    {
+        public static object Lokalno(string sql) => Skalar(Prijava.konlText, sql);
+        public static object Glavno(string sql) => Skalar(Prijava.konrText, sql);
+
+        static object Skalar(string konekcija, string sql)
+        {
+            using (var kon = new SqlConnection(konekcija))
+            {
+                kon.Open();
+                return new SqlCommand(sql, kon).ExecuteScalar();
+            }
+        }
+    }
+}
