@@ -206,7 +206,7 @@ class Translator
     (string, SqlType) Function(FunctionCall f, Scope sc)
     {
         var name = f.FunctionName.Value.ToUpperInvariant();
-        var args = f.Parameters.Select(p => p is ColumnReferenceExpression { ColumnType: ColumnType.Wildcard } ? ("*", null) : Expr(p, sc)).ToList();
+        var args = f.Parameters.Select(p => p is ColumnReferenceExpression { ColumnType: ColumnType.Wildcard } || name == "DATEADD" && p == f.Parameters[0] ? ("*", null) : Expr(p, sc)).ToList();
         string A(int i) => args[i].Item1;
         switch (name)
         {
@@ -225,7 +225,7 @@ class Translator
                 return ("strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')", SqlType.DateTime);
             case "DATEADD":
                 {
-                    var part = f.Parameters[0] is ColumnReferenceExpression p ? p.MultiPartIdentifier.Identifiers[0].Value : A(0).Trim('\'');
+                    var part = f.Parameters[0] is ColumnReferenceExpression p ? p.MultiPartIdentifier.Identifiers[0].Value : ((IdentifierLiteral)f.Parameters[0]).Value;
                     return ($"dt_add({Lit(part)}, {A(1)}, {A(2)})", SqlType.DateTime);
                 }
             case "YEAR": return ($"CAST(strftime('%Y', dt({A(0)})) AS INTEGER)", SqlType.Int);

@@ -53,13 +53,30 @@ namespace ZendeRio.Tests
     [CollectionDefinition("ZendeRio")]
     public class ZendeRioKolekcija : ICollectionFixture<Okolina> { }
 
-    /// <summary>Pokreće tijelo testa u vlastitoj STA niti s WinForms porukama, kao program.</summary>
+    /// <summary>
+    /// Pokreće tijela testova u jednoj STA niti s WinForms porukama, kao program (mono veže dio WinFormsa za prvu nit prozora).
+    /// </summary>
     public static class Ui
     {
+        static readonly System.Collections.Concurrent.BlockingCollection<Action> poslovi = new System.Collections.Concurrent.BlockingCollection<Action>();
+
+        static Ui()
+        {
+            var nit = new Thread(() =>
+            {
+                // kao Application.Run u programu: rezultati pozadinskih poslova vraćaju se u nit prozora
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                foreach (var posao in poslovi.GetConsumingEnumerable()) posao();
+            }) { IsBackground = true };
+            nit.SetApartmentState(ApartmentState.STA);
+            nit.Start();
+        }
+
         public static void Run(Action<Dijalozi> tijelo, params string[] odgovori)
         {
             Exception greska = null;
-            var nit = new Thread(() =>
+            var gotovo = new ManualResetEventSlim();
+            poslovi.Add(() =>
             {
                 using (var d = new Dijalozi(odgovori))
                 {
@@ -67,10 +84,9 @@ namespace ZendeRio.Tests
                     catch (Exception e) { greska = e; }
                 }
                 foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose();
+                gotovo.Set();
             });
-            nit.SetApartmentState(ApartmentState.STA);
-            nit.Start();
-            if (!nit.Join(120000)) throw new TimeoutException("Test nije završio za 2 minute.");
+            if (!gotovo.Wait(120000)) throw new TimeoutException("Test nije završio za 2 minute.");
             if (greska != null) ExceptionDispatchInfo.Capture(greska).Throw();
         }
 
@@ -79,7 +95,7 @@ namespace ZendeRio.Tests
             var kraj = DateTime.Now.AddSeconds(60);
             while (!uvjet())
             {
-                if (DateTime.Now > kraj) throw new TimeoutException("Uvjet nije ispunjen za 60 sekundi.");
+                if (DateTime.Now > kraj) throw new TimeoutException("Uvjet nije ispunjen za 60 sekundi. " + Dijalozi.Zadnji?.Poruke.Count + " poruka: " + string.Join(" / ", Dijalozi.Zadnji?.Poruke ?? new List<string>()) + ". Prozori: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Name + "/" + f.Text)));
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
@@ -107,8 +123,11 @@ namespace ZendeRio.Tests
         readonly HashSet<Form> vidjeni = new HashSet<Form>();
         readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
 
+        public static Dijalozi Zadnji;
+
         public Dijalozi(IEnumerable<string> odgovori)
         {
+            Zadnji = this;
             this.odgovori = new Queue<string>(odgovori);
             timer.Tick += delegate { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !vidjeni.Contains(f)).ToList()) Odgovori(f); };
             timer.Start();
