@@ -37,7 +37,7 @@ namespace ZendeRio
             gbKonfiguracija.Enabled = false;
             typeof(NumericUpDown).GetField("defaultButtonsWidth",
                System.Reflection.BindingFlags.NonPublic |
-               System.Reflection.BindingFlags.Instance).
+               System.Reflection.BindingFlags.Instance)?.
                 SetValue(nudRedova, 80);
 
             FormBorderStyle = FormBorderStyle.None;

@@ -54,7 +54,7 @@ namespace ZendeRio
                 col.SortMode = DataGridViewColumnSortMode.NotSortable;
             }
             nudKolicina.GetType().GetField("defaultButtonsWidth", System.Reflection.BindingFlags.NonPublic |
-                System.Reflection.BindingFlags.Instance).SetValue(nudKolicina, 40);
+                System.Reflection.BindingFlags.Instance)?.SetValue(nudKolicina, 40);
             this.FormBorderStyle = FormBorderStyle.None;
         }
         private void Prijenosnica_Load(object sender, EventArgs e)

@@ -45,6 +45,8 @@ class Session
         attached.Add(db);
     }
 
+    static string Part(Identifier i) => string.IsNullOrEmpty(i?.Value) ? null : i.Value;
+
     string Alias(string db) => db == null || db.Equals(Database, StringComparison.OrdinalIgnoreCase) ? "main" : db.ToUpperInvariant();
 
     List<Column> Columns(string alias, string table)
@@ -60,7 +62,7 @@ class Session
     /// <summary>A table named in one to four parts, as SQLite SQL with its columns; a server part must be a linked server.</summary>
     public (string sql, List<Column> cols) Table(SchemaObjectName n)
     {
-        var server = n.ServerIdentifier?.Value;
+        var server = Part(n.ServerIdentifier);
         var name = n.BaseIdentifier.Value;
         if (server != null)
         {
@@ -70,7 +72,7 @@ class Session
             if (Convert.ToInt32(cmd.ExecuteScalar()) == 0)
                 throw new SqlError(7202, $"Could not find server '{server}' in sys.servers. Verify that the correct server name was specified. If necessary, execute the stored procedure sp_addlinkedserver to add the server to sys.servers.", 11);
         }
-        var alias = n.SchemaIdentifier?.Value.Equals("sys", StringComparison.OrdinalIgnoreCase) == true ? "master" : Alias(n.DatabaseIdentifier?.Value);
+        var alias = n.SchemaIdentifier?.Value.Equals("sys", StringComparison.OrdinalIgnoreCase) == true ? "master" : Alias(Part(n.DatabaseIdentifier));
         var cols = Columns(alias, name);
         if (cols.Count == 0) throw new SqlError(208, $"Invalid object name '{string.Join(".", n.Identifiers.Select(i => i.Value))}'.");
         return ($"{Q(alias)}.{Q(name)}", cols);
@@ -172,7 +174,7 @@ class Session
         script.Accept(names);
         foreach (var n in names.Found)
         {
-            if (n.DatabaseIdentifier != null) Attach(n.DatabaseIdentifier.Value);
+            if (Part(n.DatabaseIdentifier) != null) Attach(n.DatabaseIdentifier.Value);
         }
         foreach (var batch in script.Batches)
         {
@@ -363,7 +365,7 @@ class Session
             var notNull = d.Constraints.OfType<NullableConstraintDefinition>().Any(n => !n.Nullable) ? " NOT NULL" : "";
             return $"{Q(d.ColumnIdentifier.Value)} {Translator.Decl(Translator.TypeOf(d.DataType))}{notNull}{def}";
         });
-        Catalog.Run(Db, $"CREATE TABLE {Q(Alias(c.SchemaObjectName.DatabaseIdentifier?.Value))}.{Q(c.SchemaObjectName.BaseIdentifier.Value)} ({string.Join(", ", cols)})");
+        Catalog.Run(Db, $"CREATE TABLE {Q(Alias(Part(c.SchemaObjectName.DatabaseIdentifier)))}.{Q(c.SchemaObjectName.BaseIdentifier.Value)} ({string.Join(", ", cols)})");
     }
 
     // ---------------------------------------------------------------- procedures

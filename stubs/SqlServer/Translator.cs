@@ -135,6 +135,8 @@ class Translator
                 }
             case ColumnReferenceExpression c: return Column(c, sc);
             case FunctionCall f: return Function(f, sc);
+            case LeftFunctionCall l: return ($"substr({Expr(l.Parameters[0], sc).sql}, 1, {Expr(l.Parameters[1], sc).sql})", SqlType.NVarChar);
+            case RightFunctionCall r: return ($"substr({Expr(r.Parameters[0], sc).sql}, -({Expr(r.Parameters[1], sc).sql}))", SqlType.NVarChar);
             case CastCall c: { var t = TypeOf(c.DataType); return (Cast(Expr(c.Parameter, sc).sql, c.DataType), t); }
             case ConvertCall c: { var t = TypeOf(c.DataType); return (Cast(Expr(c.Parameter, sc).sql, c.DataType), t); }
             case CoalesceExpression c:

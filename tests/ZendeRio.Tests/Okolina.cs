@@ -119,7 +119,7 @@ namespace ZendeRio.Tests
     public class Dijalozi : IDisposable
     {
         public readonly List<string> Poruke = new List<string>();
-        readonly Queue<string> odgovori;
+        readonly Queue<object> odgovori;
         readonly HashSet<Form> vidjeni = new HashSet<Form>();
         readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
 
@@ -128,12 +128,17 @@ namespace ZendeRio.Tests
         public Dijalozi(IEnumerable<string> odgovori)
         {
             Zadnji = this;
-            this.odgovori = new Queue<string>(odgovori);
-            timer.Tick += delegate { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !vidjeni.Contains(f)).ToList()) Odgovori(f); };
+            this.odgovori = new Queue<object>(odgovori);
+            timer.Tick += delegate
+            {
+                // odgovara samo najgornjem modalnom prozoru, kao korisnik
+                var f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
+                if (f != null && !vidjeni.Contains(f)) Odgovori(f);
+            };
             timer.Start();
         }
 
-        public void Dodaj(params string[] novi) { foreach (var o in novi) odgovori.Enqueue(o); }
+        public void Dodaj(params object[] novi) { foreach (var o in novi) odgovori.Enqueue(o); }
 
         public string Zadnja => Poruke.LastOrDefault() ?? "";
 
@@ -146,22 +151,48 @@ namespace ZendeRio.Tests
             var gumbi = kontrole.OfType<Button>().ToList();
             Poruke.Add(string.Join(" | ", kontrole.Where(c => c is Label || c is TextBox).Select(c => c.Text).Where(t => t != "")));
             var zatvori = gumbi.FirstOrDefault(b => b.Text == "Zatvori poruku");
-            if (zatvori != null) { zatvori.PerformClick(); return; }
+            if (zatvori != null) { Kasnije(() => zatvori.PerformClick()); return; }
             if (odgovori.Count == 0) { f.Close(); return; }
-            var odgovor = odgovori.Dequeue();
+            var sljedeci = odgovori.Dequeue();
+            if (sljedeci is Action<Form> rad) { Kasnije(() => rad(f)); return; }
+            var odgovor = (string)sljedeci;
             if (odgovor.StartsWith("trazi:"))
             {
                 kontrole.OfType<TextBox>().First().Text = odgovor.Substring(6);
-                gumbi.First().PerformClick();
+                Kasnije(() =>
+                {
+                    gumbi.First().PerformClick();
+                    if (!f.IsDisposed && f.Visible) vidjeni.Remove(f);
+                });
                 return;
             }
-            gumbi.First(b => b.Text == odgovor).PerformClick();
+            Kasnije(() => gumbi.First(b => b.Text == odgovor).PerformClick());
+        }
+
+        /// <summary>
+        /// Pritisak gumba ili rad u prozoru ide iz vlastitog jednokratnog timera: monov timer ne okida ponovo dok mu traje Tick,
+        /// pa bi poruka koju pritisak otvori ostala bez odgovora.
+        /// </summary>
+        static void Kasnije(Action posao)
+        {
+            var t = new System.Windows.Forms.Timer { Interval = 10 };
+            t.Tick += delegate { t.Stop(); t.Dispose(); posao(); };
+            t.Start();
         }
 
         public void Dispose()
         {
             timer.Stop();
             timer.Dispose();
+        }
+    }
+
+    public static class Provjera
+    {
+        /// <summary>Zadnji prikazani prozor s porukom počinje zadanim tekstom (zaglavlje | poruka).</summary>
+        public static void Ocekuj(this Dijalozi d, string pocetak)
+        {
+            if (!d.Zadnja.StartsWith(pocetak)) throw new Xunit.Sdk.XunitException($"Očekivana poruka '{pocetak}', a zadnja je '{d.Zadnja}'.");
         }
     }
 

@@ -63,7 +63,7 @@ namespace ZendeRio
                 gbArtikal.Enabled = false;
                 btnTastatura.Enabled = false;
             }
-            typeof(NumericUpDown).GetField("defaultButtonsWidth", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(nudKolicina, 80);
+            typeof(NumericUpDown).GetField("defaultButtonsWidth", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(nudKolicina, 80);
 
             FormBorderStyle = FormBorderStyle.None;
         }
