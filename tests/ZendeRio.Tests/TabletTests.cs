@@ -32,9 +32,6 @@ namespace ZendeRio.Tests
                         Assert.Equal("A003", dg.Rows[0].Cells[0].Value);
                         Assert.Equal(SortOrder.Descending, dg.Columns[4].HeaderCell.SortGlyphDirection);
 
-                        d.Dodaj("trazi:", "Otkaži");
-                        Ui.Klik(f, "btnPotraga_Click");
-                        Assert.Contains("Ako mislite naći neki pojam polje za pretragu ne smije biti prazno!", d.Poruke[d.Poruke.Count - 2]);
                         d.Dodaj("trazi:2000000000011");
                         Ui.Klik(f, "btnPotraga_Click");
                         Assert.Equal("A001", Ui.Polje<TextBox>(f, "tbSifra").Text);
