@@ -304,7 +304,6 @@ class TdsWriter
             case T.Decimal:
                 {
                     var m = Math.Round(Convert.ToDecimal(v), t.Scale);
-                    var bits = decimal.GetBits(m);
                     var scaled = new System.Numerics.BigInteger(Math.Abs(m) * Pow10(t.Scale));
                     U8(17); U8(m < 0 ? (byte)0 : (byte)1);
                     var bytes = new byte[16];
