@@ -60,7 +60,7 @@ class Catalog
             var scripts = Settings.ScriptDirs
                 .SelectMany(d => new[] { Path.Combine(d, db + ".sql"), Path.Combine(d, db + ".sample.sql") })
                 .Where(File.Exists).ToList();
-            if (scripts.Count == 0 || !scripts.Any(s => !s.EndsWith(".sample.sql")))
+            if (!scripts.Any(s => !s.EndsWith(".sample.sql")))
                 throw new SqlError(4060, $"Cannot open database \"{db}\" requested by the login. The login failed.", 11);
             var tmp = file + ".new";
             File.Delete(tmp);

@@ -64,18 +64,20 @@ class Session
     {
         var server = Part(n.ServerIdentifier);
         var name = n.BaseIdentifier.Value;
-        if (server != null)
-        {
-            using var cmd = Db.CreateCommand();
-            cmd.CommandText = "SELECT COUNT(*) FROM master.servers WHERE name = $s AND is_linked = 1";
-            cmd.Parameters.AddWithValue("$s", server);
-            if (Convert.ToInt32(cmd.ExecuteScalar()) == 0)
-                throw new SqlError(7202, $"Could not find server '{server}' in sys.servers. Verify that the correct server name was specified. If necessary, execute the stored procedure sp_addlinkedserver to add the server to sys.servers.", 11);
-        }
+        if (server != null && !Registered(server, " AND is_linked = 1"))
+            throw new SqlError(7202, $"Could not find server '{server}' in sys.servers. Verify that the correct server name was specified. If necessary, execute the stored procedure sp_addlinkedserver to add the server to sys.servers.", 11);
         var alias = n.SchemaIdentifier?.Value.Equals("sys", StringComparison.OrdinalIgnoreCase) == true ? "master" : Alias(Part(n.DatabaseIdentifier));
         var cols = Columns(alias, name);
         if (cols.Count == 0) throw new SqlError(208, $"Invalid object name '{string.Join(".", n.Identifiers.Select(i => i.Value))}'.");
         return ($"{Q(alias)}.{Q(name)}", cols);
+    }
+
+    bool Registered(string server, string condition)
+    {
+        using var cmd = Db.CreateCommand();
+        cmd.CommandText = "SELECT COUNT(*) FROM master.servers WHERE name = $s" + condition;
+        cmd.Parameters.AddWithValue("$s", server);
+        return Convert.ToInt32(cmd.ExecuteScalar()) > 0;
     }
 
     /// <summary>Attaches every database that the batch names (SQLite cannot attach inside a transaction).</summary>
@@ -379,12 +381,7 @@ class Session
             case "sp_addlinkedserver":
                 {
                     var server = (string)Arg(0, "@server");
-                    using (var c = Db.CreateCommand())
-                    {
-                        c.CommandText = "SELECT COUNT(*) FROM master.servers WHERE name = $s";
-                        c.Parameters.AddWithValue("$s", server);
-                        if (Convert.ToInt32(c.ExecuteScalar()) > 0) throw new SqlError(15028, $"The server '{server}' already exists.");
-                    }
+                    if (Registered(server, "")) throw new SqlError(15028, $"The server '{server}' already exists.");
                     using (var c = Db.CreateCommand())
                     {
                         c.CommandText = "INSERT INTO master.servers (name, product, data_source, is_linked) VALUES ($s, $p, IFNULL($d, $s), 1)";
