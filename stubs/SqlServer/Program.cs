@@ -62,7 +62,7 @@ static class Program
                             session = opened;
                             break;
                         }
-                    case 0x01: case 0x03: case 0x07:
+                    case 0x01: case 0x03: case 0x07: case 0x0E:
                         if (session == null) return;
                         tds.Write(4, session.Request(type, data, reset));
                         break;

@@ -1,5 +1,5 @@
 // STAND-IN for Microsoft SQL Server: one connection's state and the statements it runs
-// (variables, IF, transactions, SELECT/INSERT/UPDATE/DELETE, the few procedures the program calls,
+// (variables, IF, transactions of T-SQL and of SqlTransaction, SELECT/INSERT/UPDATE/DELETE, the few procedures the program calls,
 // and the bulk load that SqlBulkCopy sends).
 using System.Globalization;
 using Microsoft.Data.Sqlite;
@@ -16,6 +16,7 @@ class Session
     readonly HashSet<string> attached = new(StringComparer.OrdinalIgnoreCase);
     bool nocount, fmtonly;
     int trancount;
+    long api, lastApi; // the descriptor of a transaction begun by SqlTransaction (0: none)
     long lastCount;
     byte doneToken = 0xFD;
     TdsWriter w = new();
@@ -420,6 +421,7 @@ class Session
         {
             var r = new TdsReader(data);
             if (type == 7) BulkLoad(r);
+            else if (type == 14) Transaction(r);
             else
             {
                 r.SkipAllHeaders();
@@ -435,6 +437,7 @@ class Session
             Console.Error.WriteLine($"error {err.Number}: {err.Message}");
             w.Info(true, err.Number, err.Message, catalog.Settings.ServerName, err.Class);
             if (trancount > 0) { trancount = 0; Catalog.Run(Db, "ROLLBACK"); }
+            if (api != 0) { w.EnvChange(10, 0, api); api = 0; }
             if (rpc) { w.U8(0x79); w.I32(-6); }
             w.Done(TdsWriter.DoneError, 0, 0, rpc ? (byte)0xFE : (byte)0xFD);
         }
@@ -446,6 +449,7 @@ class Session
     void Reset()
     {
         if (trancount > 0) { trancount = 0; Catalog.Run(Db, "ROLLBACK"); }
+        api = 0;
         nocount = fmtonly = false;
     }
 
@@ -468,6 +472,27 @@ class Session
             Run((string)args[0].value, ps);
         }
         else Procedure(name, args.Select(a => (a.name, a.value)).ToList());
+    }
+
+    /// <summary>A transaction manager request of SqlTransaction: begin (5), commit (7) or roll back (8) the whole
+    /// transaction; the client learns its descriptor from the ENVCHANGE.</summary>
+    void Transaction(TdsReader r)
+    {
+        r.SkipAllHeaders();
+        int request = r.U16();
+        if (request == 5)
+        {
+            if (trancount++ == 0) Catalog.Run(Db, "BEGIN");
+            api = ++lastApi;
+            w.EnvChange(8, api, 0);
+            return;
+        }
+        if (request != 7 && request != 8) throw new SqlError(102, $"Transaction request {request} is not supported by this stand-in.");
+        if (trancount == 0) throw new SqlError(request == 7 ? 3902 : 3903, $"The {(request == 7 ? "COMMIT" : "ROLLBACK")} TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+        trancount = 0;
+        Catalog.Run(Db, request == 7 ? "COMMIT" : "ROLLBACK");
+        w.EnvChange((byte)(request == 7 ? 9 : 10), 0, api);
+        api = 0;
     }
 
     void BulkLoad(TdsReader r)

@@ -236,6 +236,14 @@ class TdsWriter
         U8(0xE3); U16(body.Length); Bytes(body.ToArray());
     }
 
+    /// <summary>ENVCHANGE of a transaction: begin (8), commit (9), rollback (10), with its 8-byte descriptor.</summary>
+    public void EnvChange(byte type, long newValue, long oldValue)
+    {
+        U8(0xE3); U16(1 + (newValue != 0 ? 9 : 1) + (oldValue != 0 ? 9 : 1)); U8(type);
+        foreach (var v in new[] { newValue, oldValue })
+            if (v != 0) { U8(8); I64(v); } else U8(0);
+    }
+
     public void LoginAck()
     {
         var body = new TdsWriter();
