@@ -492,9 +492,13 @@ namespace ZendeRio
         }
         private void Zavrsi()
         {
-            Ping ping = new Ping();
-            PingReply pingReply = ping.Send(Prijava.RServer);
-            if (pingReply.Status == IPStatus.Success)
+            PingReply pingReply = null;
+            using (Ping ping = new Ping())
+            {
+                try { pingReply = ping.Send(Prijava.RServer); }
+                catch (Exception) { } // bez mreže se ime ne razrješava: nije povezan
+            }
+            if (pingReply != null && pingReply.Status == IPStatus.Success)
             {
                 int Kolicina, Izdato;
                 Greska = "ne";

@@ -309,9 +309,9 @@ namespace ZendeRio
                         break;
                 }
                 greska = "ne";
-                Ping ping = new Ping();
-                PingReply pingStatus = ping.Send(Prijava.RServer);
-                if (pingStatus.Status == IPStatus.Success)
+                PingReply pingStatus = null;
+                using (Ping ping = new Ping()) { try { pingStatus = ping.Send(Prijava.RServer); } catch (Exception) { } } // bez mreže se ime ne razrješava: nije povezan
+                if (pingStatus != null && pingStatus.Status == IPStatus.Success)
                 {
                     try { konr.Open(); }
                     catch (Exception) { MSG.ShowDialog("Greška u povezivanju na udaljeni server!", Resources.nobc, System.Drawing.Color.Red, Resources.Error64, "Greška!"); }

@@ -1159,12 +1159,16 @@ namespace ZendeRio
 
         private void Zavrsi()
         {
-            Ping myPing = new Ping();
             String host;
             host = Prijava.RServer;
-            PingReply reply = myPing.Send(host);
+            PingReply reply = null;
+            using (Ping myPing = new Ping())
+            {
+                try { reply = myPing.Send(host); }
+                catch (Exception) { } // bez mreže se ime ne razrješava: nije povezan
+            }
 
-            if (reply.Status == IPStatus.Success)
+            if (reply != null && reply.Status == IPStatus.Success)
             {
                 Greska = "ne";
 
