@@ -318,6 +318,7 @@ namespace ZendeRio
                     ZendeRio.Properties.Resources.Error64, "Greška!");
                 Greska = "da";
             }
+            if (Greska == "ne")
             using (SqlDataReader reader = STP.ExecuteReader())
             {
                 if (reader.Read() && Greska == "ne")
@@ -852,6 +853,7 @@ namespace ZendeRio
                         ZendeRio.Properties.Resources.Error64, "Greška!");
                     Greska = "da";
                 }
+                if (Greska == "ne")
                 using (SqlDataReader reader = STP.ExecuteReader())
                 {
                     if (reader.Read() && Greska == "ne")
@@ -935,6 +937,7 @@ namespace ZendeRio
                 tbBC.Clear();
                 tbBC.Focus();
             }
+            if (Greska == "ne")
             using (SqlDataReader reader = STP.ExecuteReader())
             {
                 if (reader.Read() && Greska == "ne")

@@ -646,6 +646,7 @@ namespace ZendeRio
                 tbBC.Focus();
             }
 
+            if (Greska == "ne")
             using (SqlDataReader myReader = sqlCmd.ExecuteReader())
             {
                 if (myReader.Read() && Greska == "ne")
@@ -790,6 +791,7 @@ namespace ZendeRio
                     Greska = "da";
                 }
 
+                if (Greska == "ne")
                 using (SqlDataReader myReader = sqlCmd.ExecuteReader())
                 {
                     if (myReader.Read() && Greska == "ne")
@@ -1545,6 +1547,7 @@ namespace ZendeRio
                 Greska = "da";
             }
 
+            if (Greska == "ne")
             using (SqlDataReader myReader = sqlCmd.ExecuteReader())
             {
                 if (myReader.Read() && Greska == "ne")
