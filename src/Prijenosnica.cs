@@ -302,7 +302,7 @@ namespace ZendeRio
                 " declare @BC nvarchar(MAX) set @BC = @Pojam" +
                 " SELECT TOP(1) SifraMat" +
                 " FROM            BOSkladisteS " +
-                " where BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK and OdSkl = @OdSkl and ZaSkl = @ZaSkl and (SifraMat = @SM or BarCode like '%' + @BC + '%')";
+                " where BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK and OdSkl = @OdSkl and ZaSkl = @ZaSkl and (SifraMat = @SM or BarCode like '%' + @BC + '%') ORDER BY CASE WHEN SifraMat = @SM OR ' ' + BarCode LIKE '% ' + @BC + ' %' THEN 0 ELSE 1 END";
             SqlCommand STP = new SqlCommand(SQL, konl);
             STP.Parameters.AddWithValue("@Pojam", trazenipojam ?? "");
             try
@@ -837,7 +837,7 @@ namespace ZendeRio
                     " declare @BC nvarchar(MAX) set @BC = @Pojam" +
                     " SELECT TOP(1) SifraMat, Količina, Izdato" +
                     " FROM BOSkladisteS " +
-                    " where BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK and OdSkl = @OdSkl and ZaSkl = @ZaSkl and SifraMat = @SM or BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK and OdSkl = @OdSkl and ZaSkl = @ZaSkl and BarCode like '%' + @BC + ' %'";
+                    " where BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK and OdSkl = @OdSkl and ZaSkl = @ZaSkl and SifraMat = @SM or BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK and OdSkl = @OdSkl and ZaSkl = @ZaSkl and BarCode like '%' + @BC + ' %' ORDER BY CASE WHEN SifraMat = @SM OR ' ' + BarCode LIKE '% ' + @BC + ' %' THEN 0 ELSE 1 END";
                 SqlCommand STP = new SqlCommand(SQL, konl);
                 STP.Parameters.AddWithValue("@Pojam", tbBC.Text.Trim());
                 try

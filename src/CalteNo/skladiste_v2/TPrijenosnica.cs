@@ -774,7 +774,7 @@ namespace ZendeRio
                 "declare @Broj int set @Broj = " + Broj.ToString() + " " +
                 "declare @BI int set @BI = " + BI.ToString() + " " +
                 "SELECT TOP(1) SifraMat, Količina, Izdato FROM BOSkladisteS where BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK " +
-                "and OdSkl = @OdSkl and ZaSkl = @ZaSkl and (SifraMat = @SM or BarCode like '%' + @BC + '%')";
+                "and OdSkl = @OdSkl and ZaSkl = @ZaSkl and (SifraMat = @SM or BarCode like '%' + @BC + '%') ORDER BY CASE WHEN SifraMat = @SM OR ' ' + BarCode LIKE '% ' + @BC + ' %' THEN 0 ELSE 1 END";
 
                 SqlCommand sqlCmd = new SqlCommand(sql, konl);
                 sqlCmd.Parameters.AddWithValue("@SM", tbBC.Text.Trim());
@@ -1530,7 +1530,7 @@ namespace ZendeRio
                 "declare @Broj int set @Broj = " + Broj.ToString() + " " +
                 "declare @BI int set @BI = " + BI.ToString() + " " +
                 "SELECT TOP(1) SifraMat FROM BOSkladisteS where BrojPoduzeca = @BP and BrojInt = @BI and Broj = @Broj and GodinaKnj = @GK " +
-                "and OdSkl = @OdSkl and ZaSkl = @ZaSkl and (SifraMat = @SM or BarCode like '%' + @BC + '%')";
+                "and OdSkl = @OdSkl and ZaSkl = @ZaSkl and (SifraMat = @SM or BarCode like '%' + @BC + '%') ORDER BY CASE WHEN SifraMat = @SM OR ' ' + BarCode LIKE '% ' + @BC + ' %' THEN 0 ELSE 1 END";
 
             SqlCommand sqlCmd = new SqlCommand(sql, konl);
             sqlCmd.Parameters.AddWithValue("@SM", trazenipojam ?? "");
