@@ -1253,9 +1253,12 @@ namespace ZendeRio
             }
             using (SqlDataReader reader = sqlCommand.ExecuteReader())
             {
+                SqlTransaction transakcija = null;
                 try
                 {
                     konr.Open();
+                    transakcija = konr.BeginTransaction(); // brisanje i upis zajedno: bez Commit-a zatvaranje veze vraća stare stavke
+                    sqlCommandd.Transaction = transakcija;
                 }
                 catch (Exception)
                 {
@@ -1264,7 +1267,7 @@ namespace ZendeRio
                         "Dokument nije zaključen, pokušajte ponovo!", ZendeRio.Properties.Resources.nobc,
                         Color.Red, ZendeRio.Properties.Resources.Error64, "Greška!");
                 }
-                using (SqlBulkCopy bulkCopy = new SqlBulkCopy(konr))
+                using (SqlBulkCopy bulkCopy = new SqlBulkCopy(konr, SqlBulkCopyOptions.Default, transakcija))
                 {
                     bulkCopy.DestinationTableName = Tabela;
                     for (int i = 0; i < reader.FieldCount; i++)
@@ -1279,6 +1282,7 @@ namespace ZendeRio
                             try
                             {
                                 bulkCopy.WriteToServer(reader);
+                                transakcija.Commit();
                             }
                             catch (Exception e)
                             {

@@ -1371,15 +1371,16 @@ namespace ZendeRio
 
             using (SqlDataReader SRD = SqlLocCmd.ExecuteReader())
             {
+                SqlTransaction transakcija = null;
                 try
-                { konr.Open(); }
+                { konr.Open(); transakcija = konr.BeginTransaction(); SqlSrvCmd.Transaction = transakcija; } // brisanje i upis zajedno: bez Commit-a zatvaranje veze vraća stare stavke
                 catch (Exception)
                 {
                     Greska = "da";
                     MSG.ShowDialog("Desila se greška u povezivanju na udaljeni server!" + Environment.NewLine + "Dokument nije zaključen, pokušajte ponovo!", Resources.nobc, Color.Red, Resources.Error64, "Greška!");
                 }
 
-                using (SqlBulkCopy blkCopy = new SqlBulkCopy(konr))
+                using (SqlBulkCopy blkCopy = new SqlBulkCopy(konr, SqlBulkCopyOptions.Default, transakcija))
                 {
                     blkCopy.DestinationTableName = rez;
 
@@ -1393,7 +1394,7 @@ namespace ZendeRio
                         if (Greska == "ne")
                         {
                             try
-                            { blkCopy.WriteToServer(SRD); }
+                            { blkCopy.WriteToServer(SRD); transakcija.Commit(); }
                             catch (Exception ex)
                             {
                                 Greska = "da";
