@@ -79,6 +79,8 @@ namespace ZendeRio.Tests
                 Assert.Equal("Stop! | Morate unijeti šifru kupca i broj računa!", d.Zadnja);
                 Ucitaj(b, d, 0, "3", "999");
                 Assert.Equal("Stop! | Dokument broj: 999 za 3 ne postoji u udaljenoj bazi!", d.Zadnja);
+                Kvar.BezGlavnogServera(() => Ucitaj(b, d, 0, "3", "111"));
+                Assert.Equal("Greška! | Niste povezani na udaljeni server!", d.Zadnja);
                 Ucitaj(b, d, 0, "3", "112");
                 Assert.Equal("Stop! | Dokument broj: 112 za 3 je proknjižen!", d.Zadnja);
                 Ucitaj(b, d, 0, "3", "111");

@@ -196,6 +196,23 @@ namespace ZendeRio.Tests
         }
     }
 
+    /// <summary>Kvarovi okoline kakve korisnik zatekne: nedostupna lokalna baza, glavni server čije se ime ne razrješava.</summary>
+    public static class Kvar
+    {
+        /// <summary>Veza prozora na lokalnu bazu vodi na adresu na kojoj nitko ne sluša.</summary>
+        public static void BezLokalneBaze(Form f) =>
+            Ui.Polje<SqlConnection>(f, "konl").ConnectionString = Prijava.konlText.Replace("127.0.0.2", "127.0.0.3").Replace("timeout=10", "timeout=1");
+
+        /// <summary>Rad dok se ime glavnog servera ne može razriješiti (oznaka dulja od 63 znaka odbija se bez upita DNS-u).</summary>
+        public static void BezGlavnogServera(Action rad)
+        {
+            var stari = Prijava.RServer;
+            Prijava.RServer = new string('x', 64) + ".invalid";
+            try { rad(); }
+            finally { Prijava.RServer = stari; }
+        }
+    }
+
     /// <summary>Upiti za provjeru stanja baza kroz isti SQL Server kao i program.</summary>
     public static class Baza
     {

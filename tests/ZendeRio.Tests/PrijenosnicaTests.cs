@@ -152,5 +152,56 @@ namespace ZendeRio.Tests
                 });
             });
         }
+
+        [Fact]
+        public void IzdavanjeBezLokalneBazeJavljaGresku()
+        {
+            Ui.Run(d =>
+            {
+                var (b, broj) = Ucitana(d, ("A001", 2));
+                Otvori(b, d, broj, f =>
+                {
+                    Kvar.BezLokalneBaze(f);
+                    Skeniraj(f, "A001");
+                    d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                    Ui.Polje<NumericUpDown>(f, "nudKolicina").Value = 1;
+                    Ui.Klik(f, "btnSpremi_Click");
+                    d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                    d.Dodaj("trazi:A001");
+                    Ui.Klik(f, "btnPotraga_Click");
+                    d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                    Assert.True(f.Visible);
+                });
+                Assert.Equal(0, Izdato(broj, "A001"));
+            });
+        }
+
+        [Fact]
+        public void KodKojiJeDioTudegBarkodaPogadaSvojArtikal()
+        {
+            // B001 ima barkod 991234567, u kojem je i cijeli barkod artikla B002 (1234567)
+            Baza.Glavno("INSERT INTO SIFMAT VALUES (1, 'B001', 'Kabel 10 m', '991234567', 'KABELI', NULL, NULL), (1, 'B002', 'Kabel 1 m', '1234567', 'KABELI', NULL, NULL)");
+            Ui.Run(d =>
+            {
+                var (b, broj) = Ucitana(d, ("B001", 2), ("B002", 2));
+                foreach (var tablet in new[] { false, true })
+                {
+                    Prijava.TabMode = tablet;
+                    try
+                    {
+                        Otvori(b, d, broj, f =>
+                        {
+                            d.Dodaj("trazi:1234567");
+                            Ui.Klik(f, "btnPotraga_Click");
+                            Assert.Equal("B002", Ui.Polje<TextBox>(f, "tbSifra").Text);
+                            Skeniraj(f, "1234567");
+                        });
+                    }
+                    finally { Prijava.TabMode = false; }
+                }
+                Assert.Equal(2, Izdato(broj, "B002"));
+                Assert.Equal(0, Izdato(broj, "B001"));
+            });
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using static ZendeRio.Tests.PrijenosnicaTests;
+using static ZendeRio.Tests.ZavrsetakTests;
 
 namespace ZendeRio.Tests
 {
@@ -47,6 +48,35 @@ namespace ZendeRio.Tests
                 finally { Prijava.TabMode = false; }
                 Assert.Equal("Završen", Baza.Glavno($"SELECT Napomena FROM MOTPREM WHERE BrojOtprem = {broj}"));
                 Assert.Equal(2, Baza.Glavno($"SELECT COUNT(*) FROM MOTPREMS WHERE BrojOtprem = {broj}"));
+            });
+        }
+
+        [Fact]
+        public void TabletJavljaKvaroveVezaIZadrzavaStareStavke()
+        {
+            Ui.Run(d =>
+            {
+                var (b, broj) = Ucitana(d, ("A003", 2));
+                Prijava.TabMode = true;
+                try
+                {
+                    Otvori(b, d, broj, f =>
+                    {
+                        Skeniraj(f, "A003");
+                        NeuspjehPrijenosaZadrzavaStareStavke(f, d, broj);
+
+                        Kvar.BezLokalneBaze(f);
+                        Skeniraj(f, "A003");
+                        d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                        Ui.Klik(f, "btnSpremi_Click");
+                        d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                        d.Dodaj("trazi:A003");
+                        Ui.Klik(f, "btnPotraga_Click");
+                        d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                    });
+                }
+                finally { Prijava.TabMode = false; }
+                Assert.Equal(1, Izdato(broj, "A003"));
             });
         }
     }

@@ -9,12 +9,30 @@ namespace ZendeRio.Tests
     [Collection("ZendeRio")]
     public class ZavrsetakTests
     {
-        static void Zavrsi(Form f) => Ui.Pozovi(f, "btnZavrsi_MouseUp", null, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+        public static void Zavrsi(Form f) => Ui.Pozovi(f, "btnZavrsi_MouseUp", null, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
 
-        static void CekajZavrsetak(Form f, Dijalozi d, int poruka)
+        public static void CekajZavrsetak(Form f, Dijalozi d, int poruka)
         {
             var radnik = Ui.Polje<System.ComponentModel.BackgroundWorker>(f, "bgwZavrsi");
             Ui.Cekaj(() => !radnik.IsBusy && d.Poruke.Count > poruka);
+        }
+
+        /// <summary>
+        /// Završetak dokumenta (A003, 2 komada) bez glavnog servera, pa sa stavkom koju glavni server ne primi
+        /// (šifra mu je obavezna): dokument ostaje nezavršen, a stare stavke na glavnom serveru ostaju.
+        /// </summary>
+        public static void NeuspjehPrijenosaZadrzavaStareStavke(Form f, Dijalozi d, string broj)
+        {
+            Kvar.BezGlavnogServera(() => Zavrsi(f));
+            d.Ocekuj("Upozorenje! | Niste povezani sa glavnim serverom!");
+            Baza.Lokalno($"UPDATE BOSkladisteS SET SifraMat = NULL WHERE BrojInt = {broj}");
+            d.Dodaj("Da, želim.");
+            int prije = d.Poruke.Count;
+            Zavrsi(f);
+            CekajZavrsetak(f, d, prije + 1);
+            Assert.Contains(d.Poruke, p => p.StartsWith("Greška! | Desila se greška prilikom upisivanja novih podataka!"));
+            Assert.Equal(2m, Baza.Glavno($"SELECT Količina FROM MOTPREMS WHERE BrojOtprem = {broj}"));
+            Baza.Lokalno($"UPDATE BOSkladisteS SET SifraMat = 'A003' WHERE BrojInt = {broj}");
         }
 
         [Fact]
@@ -55,6 +73,7 @@ namespace ZendeRio.Tests
                     Zavrsi(f);
                     d.Ocekuj("Stop! | Niste izdali niti jedan artikal!");
                     Skeniraj(f, "A003");
+                    NeuspjehPrijenosaZadrzavaStareStavke(f, d, broj);
 
                     Baza.Glavno($"UPDATE MOTPREM SET Knjižen = 1 WHERE BrojOtprem = {broj}");
                     d.Dodaj("Da, želim.");
