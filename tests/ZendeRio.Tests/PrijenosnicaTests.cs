@@ -59,6 +59,19 @@ namespace ZendeRio.Tests
             Ui.Pozovi(f, "tbBC_KeyDown", null, new KeyEventArgs(Keys.Return));
         }
 
+        /// <summary>Skeniranje, spremanje količine i pretraga dok se lokalna baza ne može otvoriti: svaki javlja grešku veze.</summary>
+        public static void IzdavanjeBezLokalneBaze(Form f, Dijalozi d, string sifra)
+        {
+            Kvar.BezLokalneBaze(f);
+            Skeniraj(f, sifra);
+            d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+            Ui.Klik(f, "btnSpremi_Click");
+            d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+            d.Dodaj("trazi:" + sifra);
+            Ui.Klik(f, "btnPotraga_Click");
+            d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+        }
+
         public static int Izdato(string broj, string sifra) => (int)Baza.Lokalno($"SELECT Izdato FROM BOSkladisteS WHERE BrojInt = {broj} AND SifraMat = '{sifra}'");
 
         static DataGridViewRow Red(Form f, string mreza, string sifra) =>
@@ -161,15 +174,7 @@ namespace ZendeRio.Tests
                 var (b, broj) = Ucitana(d, ("A001", 2));
                 Otvori(b, d, broj, f =>
                 {
-                    Kvar.BezLokalneBaze(f);
-                    Skeniraj(f, "A001");
-                    d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
-                    Ui.Polje<NumericUpDown>(f, "nudKolicina").Value = 1;
-                    Ui.Klik(f, "btnSpremi_Click");
-                    d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
-                    d.Dodaj("trazi:A001");
-                    Ui.Klik(f, "btnPotraga_Click");
-                    d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                    IzdavanjeBezLokalneBaze(f, d, "A001");
                     Assert.True(f.Visible);
                 });
                 Assert.Equal(0, Izdato(broj, "A001"));

@@ -64,15 +64,7 @@ namespace ZendeRio.Tests
                     {
                         Skeniraj(f, "A003");
                         NeuspjehPrijenosaZadrzavaStareStavke(f, d, broj);
-
-                        Kvar.BezLokalneBaze(f);
-                        Skeniraj(f, "A003");
-                        d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
-                        Ui.Klik(f, "btnSpremi_Click");
-                        d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
-                        d.Dodaj("trazi:A003");
-                        Ui.Klik(f, "btnPotraga_Click");
-                        d.Ocekuj("Greška! | Greška pri povezivanju na lokalnu bazu!");
+                        IzdavanjeBezLokalneBaze(f, d, "A003");
                     });
                 }
                 finally { Prijava.TabMode = false; }
