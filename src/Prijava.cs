@@ -203,7 +203,7 @@ namespace ZendeRio
                     var lozinka = (string)sqlLozinka.ExecuteScalar();
                     if (lozinka == txtLozinka.Text)
                     {
-                        brineVex OV = new brineVex(txtOperater.Text);
+                        Dokumenti OV = new Dokumenti(txtOperater.Text);
                         OV.Show();
                         this.Hide();
                     }

@@ -368,8 +368,8 @@ namespace ZendeRio
         }
         private void Prijenosnica_FormClosed(object sender, FormClosedEventArgs e)
         {
-            brineVex.skladiste.Show(); brineVex.skladiste.PopuniInit(0, Opcija, SSkl);
-            brineVex.skladiste.PopuniDT();
+            Dokumenti.skladiste.Show(); Dokumenti.skladiste.PopuniInit(0, Opcija, SSkl);
+            Dokumenti.skladiste.PopuniDT();
         }
         private void rbPoProiz_CheckedChanged(object sender, EventArgs e)
         {

@@ -248,9 +248,9 @@ namespace ZendeRio
 
         private void TPrijenosnica_FormClosed(object sender, FormClosedEventArgs e)
         {
-            brineVex.skladiste.Show();
-            brineVex.skladiste.PopuniInit(0, Opcija, SSkl);
-            brineVex.skladiste.PopuniDT();
+            Dokumenti.skladiste.Show();
+            Dokumenti.skladiste.PopuniInit(0, Opcija, SSkl);
+            Dokumenti.skladiste.PopuniDT();
         }
 
         private void btnIzlaz_Click(object sender, EventArgs e)

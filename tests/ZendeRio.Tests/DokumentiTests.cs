@@ -11,7 +11,7 @@ namespace ZendeRio.Tests
     public class DokumentiTests
     {
         /// <summary>Učitava dokument s glavnog servera kao operater: skladište iz popisa, kupac, broj.</summary>
-        public static void Ucitaj(brineVex b, Dijalozi d, int skladiste, string kupac, string broj)
+        public static void Ucitaj(Dokumenti b, Dijalozi d, int skladiste, string kupac, string broj)
         {
             Ui.Polje<ComboBox>(b, "cbSkladiste").SelectedIndex = skladiste;
             Ui.Polje<TextBox>(b, "tbKupac").Text = kupac;
@@ -23,15 +23,15 @@ namespace ZendeRio.Tests
         }
 
         /// <summary>Kao program: prijava (koja pri učitavanju dodaje glavni server kao linked server), pa popis dokumenata.</summary>
-        public static brineVex Otvori()
+        public static Dokumenti Otvori()
         {
             new Prijava().Show();
-            var b = new brineVex("ADMIN");
+            var b = new Dokumenti("ADMIN");
             b.Show();
             return b;
         }
 
-        static bool NaPopisu(brineVex b, string broj) => Ui.Polje<DataTable>(b, "dtInit").Rows.Cast<DataRow>().Any(r => (string)r["Račun"] == broj);
+        static bool NaPopisu(Dokumenti b, string broj) => Ui.Polje<DataTable>(b, "dtInit").Rows.Cast<DataRow>().Any(r => (string)r["Račun"] == broj);
 
         [Fact]
         public void UcitavanjeDokumenataSvihVrsta()

@@ -35,7 +35,7 @@ namespace ZendeRio.Tests
                 Assert.Contains("Uspješno dodana lozinka za Operatera PERO!", d.Zadnja);
                 Assert.Equal("tajna", Baza.Lokalno("SELECT Email FROM Operateri WHERE Ime = 'PERO'"));
                 Lozinka(p, "tajna");
-                Assert.Single(Application.OpenForms.OfType<brineVex>());
+                Assert.Single(Application.OpenForms.OfType<Dokumenti>());
                 Assert.False(p.Visible);
             }, "Da, želim.");
         }
@@ -56,7 +56,7 @@ namespace ZendeRio.Tests
                 Assert.Equal("Stop! | Lozinka nije ispravna!", d.Zadnja);
                 Lozinka(p, "");
                 Assert.Equal("Upozorenje! | Lozinka ne smije biti prazna!", d.Zadnja);
-                Assert.Empty(Application.OpenForms.OfType<brineVex>());
+                Assert.Empty(Application.OpenForms.OfType<Dokumenti>());
             });
         }
 

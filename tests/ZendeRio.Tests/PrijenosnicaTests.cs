@@ -25,7 +25,7 @@ namespace ZendeRio.Tests
         }
 
         /// <summary>Učitava novu otpremnicu kroz popis dokumenata i vraća popis.</summary>
-        public static (brineVex b, string broj) Ucitana(Dijalozi d, params (string sifra, int kolicina)[] stavke)
+        public static (Dokumenti b, string broj) Ucitana(Dijalozi d, params (string sifra, int kolicina)[] stavke)
         {
             var broj = NoviDokument(3, stavke);
             var b = DokumentiTests.Otvori();
@@ -34,7 +34,7 @@ namespace ZendeRio.Tests
         }
 
         /// <summary>Odabire dokument na popisu i otvara ga (btnOtvori); rad se izvodi u otvorenom prozoru, koji se zatim zatvara.</summary>
-        public static void Otvori(brineVex b, Dijalozi d, string broj, Action<Form> rad)
+        public static void Otvori(Dokumenti b, Dijalozi d, string broj, Action<Form> rad)
         {
             var dg = Ui.Polje<DataGridView>(b, "dgSpisak");
             var bs = Ui.Polje<BindingSource>(b, "bs");

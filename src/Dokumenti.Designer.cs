@@ -1,6 +1,6 @@
 namespace ZendeRio
 {
-    partial class brineVex
+    partial class Dokumenti
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -23,7 +23,7 @@ namespace ZendeRio
             System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle3 = new System.Windows.Forms.DataGridViewCellStyle();
             System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle4 = new System.Windows.Forms.DataGridViewCellStyle();
             System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle5 = new System.Windows.Forms.DataGridViewCellStyle();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(brineVex));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Dokumenti));
             this.gbSifarnici = new System.Windows.Forms.GroupBox();
             this.lblRN = new System.Windows.Forms.Label();
             this.tbKupac = new System.Windows.Forms.TextBox();
@@ -425,7 +425,7 @@ namespace ZendeRio
             this.tsbtnWiFiBAT.Text = "Move next";
             this.tsbtnWiFiBAT.Click += new System.EventHandler(this.tsbtnWiFiBAT_Click);
             // 
-            // brineVex
+            // Dokumenti
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.ClientSize = new System.Drawing.Size(704, 761);
@@ -434,11 +434,11 @@ namespace ZendeRio
             this.Controls.Add(this.gbSpisak);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MinimumSize = new System.Drawing.Size(720, 800);
-            this.Name = "brineVex";
+            this.Name = "Dokumenti";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "brineVex";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.brineVex_FormClosed);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Dokumenti_FormClosed);
             this.gbSifarnici.ResumeLayout(false);
             this.gbSifarnici.PerformLayout();
             this.gbSpisak.ResumeLayout(false);

@@ -10,9 +10,9 @@ using ZendeRio.Properties;
 
 namespace ZendeRio
 {
-    public partial class brineVex : Form
+    public partial class Dokumenti : Form
     {
-        internal static brineVex skladiste;
+        internal static Dokumenti skladiste;
         SqlConnection konl = new SqlConnection(Prijava.konlText);
         SqlConnection konr = new SqlConnection(Prijava.konrText);
         string Operater;
@@ -24,7 +24,7 @@ namespace ZendeRio
         BindingList<DataTable> tabele = new BindingList<DataTable>();
         private int SSkl;
         private string NSkl = "";
-        public brineVex(string Operater)
+        public Dokumenti(string Operater)
         {
             InitializeComponent();
             skladiste = this;
@@ -176,7 +176,7 @@ namespace ZendeRio
             foreach (DataGridViewColumn c in dgSpisak.Columns) { c.SortMode = DataGridViewColumnSortMode.Programmatic; }
         }
         //----------------------------------- OTVARANJE POPISA --------------------------------------------------
-        private void brineVex_FormClosed(object sender, FormClosedEventArgs e) { Application.Exit(); }
+        private void Dokumenti_FormClosed(object sender, FormClosedEventArgs e) { Application.Exit(); }
         private void btnUcitajRacun_Click(object sender, EventArgs e)
         {
             if (tbUcitajRacun.Text != "" && tbKupac.Text != "")
