@@ -36,7 +36,7 @@ namespace ZendeRio
             this.tbUcitajRacun = new System.Windows.Forms.TextBox();
             this.gbSpisak = new System.Windows.Forms.GroupBox();
             this.dgSpisak = new System.Windows.Forms.DataGridView();
-            this.p2 = new System.ComponentModel.BackgroundWorker();
+            this.bgwUcitaj = new System.ComponentModel.BackgroundWorker();
             this.bnSpisak = new System.Windows.Forms.BindingNavigator(this.components);
             this.bindingNavigatorCountItem = new System.Windows.Forms.ToolStripLabel();
             this.btnObrisiDokument = new System.Windows.Forms.ToolStripButton();
@@ -243,10 +243,10 @@ namespace ZendeRio
             this.dgSpisak.ColumnHeaderMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.dgSpisak_ColumnHeaderMouseClick);
             this.dgSpisak.MouseUp += new System.Windows.Forms.MouseEventHandler(this.dgSpisak_MouseUp);
             // 
-            // p2
+            // bgwUcitaj
             // 
-            this.p2.DoWork += new System.ComponentModel.DoWorkEventHandler(this.p2_DoWork);
-            this.p2.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.p2_RunWorkerCompleted);
+            this.bgwUcitaj.DoWork += new System.ComponentModel.DoWorkEventHandler(this.bgwUcitaj_DoWork);
+            this.bgwUcitaj.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.bgwUcitaj_RunWorkerCompleted);
             // 
             // bnSpisak
             // 
@@ -458,7 +458,7 @@ namespace ZendeRio
         private System.Windows.Forms.Button btnUcitajRacun;
         private System.Windows.Forms.TextBox tbUcitajRacun;
         private System.Windows.Forms.GroupBox gbSpisak;
-        private System.ComponentModel.BackgroundWorker p2;
+        private System.ComponentModel.BackgroundWorker bgwUcitaj;
         private System.Windows.Forms.Button btnOtvori;
         private System.Windows.Forms.BindingNavigator bnSpisak;
         private System.Windows.Forms.ToolStripLabel bindingNavigatorCountItem;

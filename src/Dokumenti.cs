@@ -331,7 +331,7 @@ namespace ZendeRio
                                         bnSpisak.Enabled = false;
                                         btnUcitajRacun.Text = "Radim!";
                                         CheckForIllegalCrossThreadCalls = false;
-                                        p2.RunWorkerAsync();
+                                        bgwUcitaj.RunWorkerAsync();
                                     }
                                     else { MSG.ShowDialog("Dokument otpremnica broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text.ToString() + " je već završena!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
                                 }
@@ -385,7 +385,7 @@ namespace ZendeRio
         }
 
         //----------------------------------- BACKGROUND WORKER --------------------------------------------------
-        private void p2_DoWork(object sender, DoWorkEventArgs e)
+        private void bgwUcitaj_DoWork(object sender, DoWorkEventArgs e)
         {
             string ucitaj = "";
             switch (Opcija)
@@ -512,7 +512,7 @@ namespace ZendeRio
             try { konl.Close(); }
             catch (Exception errort) { greska = errort.Message; }
         }
-        private void p2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void bgwUcitaj_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (greska == "ne")
             {

@@ -39,8 +39,8 @@ namespace ZendeRio
             this.gbArtikal = new System.Windows.Forms.GroupBox();
             this.tbBCA = new System.Windows.Forms.TextBox();
             this.rbIzdato = new System.Windows.Forms.RadioButton();
-            this.t1 = new System.Windows.Forms.Timer(this.components);
-            this.l1 = new System.Windows.Forms.Label();
+            this.tmrZavrsi = new System.Windows.Forms.Timer(this.components);
+            this.lblSmjer = new System.Windows.Forms.Label();
             this.bgwZavrsi = new System.ComponentModel.BackgroundWorker();
             this.btnIzlaz = new System.Windows.Forms.Button();
             this.btnZavrsi = new System.Windows.Forms.Button();
@@ -338,21 +338,21 @@ namespace ZendeRio
             this.rbIzdato.CheckedChanged += new System.EventHandler(this.rbIzdato_CheckedChanged);
             this.rbIzdato.MouseDown += new System.Windows.Forms.MouseEventHandler(this.rbIzdato_MouseDown);
             // 
-            // t1
+            // tmrZavrsi
             // 
-            this.t1.Interval = 1000;
-            this.t1.Tick += new System.EventHandler(this.t1_Tick);
+            this.tmrZavrsi.Interval = 1000;
+            this.tmrZavrsi.Tick += new System.EventHandler(this.tmrZavrsi_Tick);
             // 
-            // l1
+            // lblSmjer
             // 
-            this.l1.AutoSize = true;
-            this.l1.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
-            this.l1.Location = new System.Drawing.Point(534, 19);
-            this.l1.Name = "l1";
-            this.l1.Size = new System.Drawing.Size(24, 24);
-            this.l1.TabIndex = 105;
-            this.l1.Text = "▲";
-            this.l1.TextChanged += new System.EventHandler(this.l1_TextChanged);
+            this.lblSmjer.AutoSize = true;
+            this.lblSmjer.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
+            this.lblSmjer.Location = new System.Drawing.Point(534, 19);
+            this.lblSmjer.Name = "lblSmjer";
+            this.lblSmjer.Size = new System.Drawing.Size(24, 24);
+            this.lblSmjer.TabIndex = 105;
+            this.lblSmjer.Text = "▲";
+            this.lblSmjer.TextChanged += new System.EventHandler(this.lblSmjer_TextChanged);
             // 
             // bgwZavrsi
             // 
@@ -396,7 +396,7 @@ namespace ZendeRio
             this.gbKontrole.Controls.Add(this.rbPoSifri);
             this.gbKontrole.Controls.Add(this.rbPoProiz);
             this.gbKontrole.Controls.Add(this.rbPoDobav);
-            this.gbKontrole.Controls.Add(this.l1);
+            this.gbKontrole.Controls.Add(this.lblSmjer);
             this.gbKontrole.Controls.Add(this.rbGrupa);
             this.gbKontrole.Controls.Add(this.rbIzdato);
             this.gbKontrole.Controls.Add(this.rbPoNazivu);
@@ -509,8 +509,8 @@ namespace ZendeRio
         private System.Windows.Forms.GroupBox gbArtikal;
         private System.Windows.Forms.TextBox tbBCA;
         private System.Windows.Forms.RadioButton rbIzdato;
-        private System.Windows.Forms.Timer t1;
-        private System.Windows.Forms.Label l1;
+        private System.Windows.Forms.Timer tmrZavrsi;
+        private System.Windows.Forms.Label lblSmjer;
         private System.ComponentModel.BackgroundWorker bgwZavrsi;
         private System.Windows.Forms.Button btnIzlaz;
         private System.Windows.Forms.GroupBox gbKontrole;

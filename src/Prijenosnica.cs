@@ -67,7 +67,7 @@ namespace ZendeRio
             string SQL = "";
             if (rbPoProiz.Checked)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
                     SQL = "declare @BP int set @BP = 1 " +
                     "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() +
@@ -92,7 +92,7 @@ namespace ZendeRio
             }
             if (rbPoDobav.Checked)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
                     SQL = "declare @BP int set @BP = 1 " +
                     "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() +
@@ -117,7 +117,7 @@ namespace ZendeRio
             }
             if (rbPoNazivu.Checked)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
                     SQL = "declare @BP int set @BP = 1 " +
                     "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() +
@@ -142,7 +142,7 @@ namespace ZendeRio
             }
             if (rbPoSifri.Checked)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
                     SQL = "declare @BP int set @BP = 1 " +
                     "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() +
@@ -167,7 +167,7 @@ namespace ZendeRio
             }
             if (rbGrupa.Checked)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
                     SQL = "declare @BP int set @BP = 1 " +
                     "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() +
@@ -192,7 +192,7 @@ namespace ZendeRio
             }
             if (rbIzdato.Checked)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
                     SQL = "declare @BP int set @BP = 1 " +
                     "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() +
@@ -469,11 +469,11 @@ namespace ZendeRio
         private void btnZavrsi_MouseDown(object sender, MouseEventArgs e)
         {
             Vrijeme = 0;
-            t1.Start();
+            tmrZavrsi.Start();
         }
         private void btnZavrsi_MouseUp(object sender, MouseEventArgs e)
         {
-            t1.Stop();
+            tmrZavrsi.Stop();
             if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
                 Zavrsi();
@@ -483,12 +483,12 @@ namespace ZendeRio
                 tbBC.Focus();
             }
         }
-        private void t1_Tick(object sender, EventArgs e)
+        private void tmrZavrsi_Tick(object sender, EventArgs e)
         {
             Vrijeme += 1000;
             if (Vrijeme == 4000)
             {
-                t1.Stop(); Zavrsi();
+                tmrZavrsi.Stop(); Zavrsi();
             }
         }
         private void Zavrsi()
@@ -577,13 +577,13 @@ namespace ZendeRio
         {
             if (rbIzdato.Checked == true)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
-                    l1.Text = "▼";
+                    lblSmjer.Text = "▼";
                 }
                 else
                 {
-                    l1.Text = "▲";
+                    lblSmjer.Text = "▲";
                 }
             }
         }
@@ -591,13 +591,13 @@ namespace ZendeRio
         {
             if (rbGrupa.Checked == true)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
-                    l1.Text = "▼";
+                    lblSmjer.Text = "▼";
                 }
                 else
                 {
-                    l1.Text = "▲";
+                    lblSmjer.Text = "▲";
                 }
             }
         }
@@ -605,13 +605,13 @@ namespace ZendeRio
         {
             if (rbPoProiz.Checked == true)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
-                    l1.Text = "▼";
+                    lblSmjer.Text = "▼";
                 }
                 else
                 {
-                    l1.Text = "▲";
+                    lblSmjer.Text = "▲";
                 }
             }
         }
@@ -619,13 +619,13 @@ namespace ZendeRio
         {
             if (rbPoNazivu.Checked == true)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
-                    l1.Text = "▼";
+                    lblSmjer.Text = "▼";
                 }
                 else
                 {
-                    l1.Text = "▲";
+                    lblSmjer.Text = "▲";
                 }
             }
         }
@@ -633,13 +633,13 @@ namespace ZendeRio
         {
             if (rbPoSifri.Checked == true)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
-                    l1.Text = "▼";
+                    lblSmjer.Text = "▼";
                 }
                 else
                 {
-                    l1.Text = "▲";
+                    lblSmjer.Text = "▲";
                 }
             }
         }
@@ -647,13 +647,13 @@ namespace ZendeRio
         {
             if (rbPoDobav.Checked == true)
             {
-                if (l1.Text == "▲")
+                if (lblSmjer.Text == "▲")
                 {
-                    l1.Text = "▼";
+                    lblSmjer.Text = "▼";
                 }
                 else
                 {
-                    l1.Text = "▲";
+                    lblSmjer.Text = "▲";
                 }
             }
         }
@@ -665,7 +665,7 @@ namespace ZendeRio
         {
             OsvjeziStavke();
         }
-        private void l1_TextChanged(object sender, EventArgs e)
+        private void lblSmjer_TextChanged(object sender, EventArgs e)
         {
             OsvjeziStavke();
         }

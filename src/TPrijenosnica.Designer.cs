@@ -20,7 +20,7 @@ namespace ZendeRio
             System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle4 = new System.Windows.Forms.DataGridViewCellStyle();
             System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle5 = new System.Windows.Forms.DataGridViewCellStyle();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TPrijenosnica));
-            this.t1 = new System.Windows.Forms.Timer(this.components);
+            this.tmrZavrsi = new System.Windows.Forms.Timer(this.components);
             this.tbBCA = new System.Windows.Forms.TextBox();
             this.tbArtikal = new System.Windows.Forms.TextBox();
             this.bgwZavrsi = new System.ComponentModel.BackgroundWorker();
@@ -66,10 +66,10 @@ namespace ZendeRio
             this.panAlati.SuspendLayout();
             this.SuspendLayout();
             // 
-            // t1
+            // tmrZavrsi
             // 
-            this.t1.Interval = 1000;
-            this.t1.Tick += new System.EventHandler(this.t1_Tick);
+            this.tmrZavrsi.Interval = 1000;
+            this.tmrZavrsi.Tick += new System.EventHandler(this.tmrZavrsi_Tick);
             // 
             // tbBCA
             // 
@@ -573,7 +573,7 @@ namespace ZendeRio
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.Timer t1;
+        private System.Windows.Forms.Timer tmrZavrsi;
         private System.Windows.Forms.TextBox tbBCA;
         private System.Windows.Forms.Button btnIzmijeni;
         private System.Windows.Forms.TextBox tbArtikal;

@@ -841,12 +841,12 @@ namespace ZendeRio
         private void dgSpisak_MouseDown(object sender, MouseEventArgs e)
         { tbBC.Focus(); }
 
-        private void t1_Tick(object sender, EventArgs e)
+        private void tmrZavrsi_Tick(object sender, EventArgs e)
         {
             Vrijeme += 1000;
             if (Vrijeme == 4000)
             {
-                t1.Stop();
+                tmrZavrsi.Stop();
                 Zavrsi();
             }
         }
@@ -1249,12 +1249,12 @@ namespace ZendeRio
         private void btnZavrsi_MouseDown(object sender, MouseEventArgs e)
         {
             Vrijeme = 0;
-            t1.Start();
+            tmrZavrsi.Start();
         }
 
         private void btnZavrsi_MouseUp(object sender, MouseEventArgs e)
         {
-            t1.Stop();
+            tmrZavrsi.Stop();
             if (e.Button == MouseButtons.Right)
             { Zavrsi(); }
             else

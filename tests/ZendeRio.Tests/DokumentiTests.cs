@@ -18,7 +18,7 @@ namespace ZendeRio.Tests
             Ui.Polje<TextBox>(b, "tbUcitajRacun").Text = broj;
             int prije = d.Poruke.Count;
             Ui.Klik(b, "btnUcitajRacun_Click");
-            var radi = Ui.Polje<BackgroundWorker>(b, "p2");
+            var radi = Ui.Polje<BackgroundWorker>(b, "bgwUcitaj");
             Ui.Cekaj(() => d.Poruke.Count > prije && !radi.IsBusy);
         }
 
