@@ -361,27 +361,22 @@ namespace ZendeRio
             else { btnUcitajRacun.Enabled = false; }
         }
         // Otvaranje dokumenta
-        private void OtvoriDokument(int br, int bint, int os, int zs, int z, string DTD)
+        private void OtvoriDokument(int brojdok, int brojint, int skladisteOD, int skladisteZA, int zavrsena, string DTD)
         {
-            int brojdok = br;
-            int brojint = bint;
-            int skladisteOD = os;
-            int skladisteZA = zs;
-            string dijeA, dijeB;
-            int zavrsena = z;
+            string radnja, nazivSkladista;
 
             using (SqlCommand a = new SqlCommand("select Opis2 from BOSkladiste where BrojPoduzeca = 1 and GodinaKnj = " + DateTime.Now.Year + " and OdSkl = " + skladisteOD + " and ZaSkl = " + skladisteZA + " and Broj = " + brojdok + " and BrojInt = " + brojint, konl))
             {
-                try { konl.Open(); dijeA = a.ExecuteScalar().ToString(); konl.Close(); }
-                catch (Exception) { dijeA = skladisteZA.ToString(); }
+                try { konl.Open(); radnja = a.ExecuteScalar().ToString(); konl.Close(); }
+                catch (Exception) { radnja = skladisteZA.ToString(); }
             }
             using (SqlCommand b = new SqlCommand("select Opis1 from BOSkladiste where BrojPoduzeca = 1 and GodinaKnj = " + DateTime.Now.Year + " and OdSkl = " + skladisteOD + " and ZaSkl = " + skladisteZA + " and Broj = " + brojdok + " and BrojInt = " + brojint, konl))
             {
-                try { konl.Open(); dijeB = b.ExecuteScalar().ToString(); konl.Close(); }
-                catch (Exception) { dijeB = skladisteOD.ToString(); }
+                try { konl.Open(); nazivSkladista = b.ExecuteScalar().ToString(); konl.Close(); }
+                catch (Exception) { nazivSkladista = skladisteOD.ToString(); }
             }
-            if (!Prijava.TabMode) { Hide(); Prijenosnica PN = new Prijenosnica(Operater, brojdok, brojint, skladisteOD, skladisteZA, dijeA, dijeB, zavrsena, Opcija, SSkl, DTD); PN.ShowDialog(); }
-            else { Hide(); TPrijenosnica TPN = new TPrijenosnica(Operater, brojdok, brojint, skladisteOD, skladisteZA, dijeA, dijeB, zavrsena, Opcija, SSkl, DTD); TPN.ShowDialog(); }
+            if (!Prijava.TabMode) { Hide(); Prijenosnica PN = new Prijenosnica(Operater, brojdok, brojint, skladisteOD, skladisteZA, radnja, nazivSkladista, zavrsena, Opcija, SSkl, DTD); PN.ShowDialog(); }
+            else { Hide(); TPrijenosnica TPN = new TPrijenosnica(Operater, brojdok, brojint, skladisteOD, skladisteZA, radnja, nazivSkladista, zavrsena, Opcija, SSkl, DTD); TPN.ShowDialog(); }
         }
 
         //----------------------------------- BACKGROUND WORKER --------------------------------------------------
@@ -562,7 +557,7 @@ namespace ZendeRio
                 try { azur.ExecuteNonQuery(); }
                 catch (Exception erroraz) { MSG.ShowDialog("Greška u izmjeni opisa dokumenta broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text + " na glavnom serveru: " + Environment.NewLine + erroraz, Resources.nobc, System.Drawing.Color.Red, Resources.Error64, "Greška!"); }
                 try { konr.Close(); }
-                catch (Exception asdass) { MSG.ShowDialog("Greška u prekidu veze sa glavnim serverom: " + Environment.NewLine + asdass, Resources.nobc, System.Drawing.Color.Red, Resources.Error64, "Greška!"); }
+                catch (Exception errorkon) { MSG.ShowDialog("Greška u prekidu veze sa glavnim serverom: " + Environment.NewLine + errorkon, Resources.nobc, System.Drawing.Color.Red, Resources.Error64, "Greška!"); }
                 MSG.ShowDialog("Gotovo učitavanje dokumenta broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text, Resources.beep, System.Drawing.Color.Blue, Resources.Information64, "Informacija");
                 btnUcitajRacun.Text = "Učitaj račun";
                 gbSifarnici.Enabled = true;

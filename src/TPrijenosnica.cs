@@ -611,7 +611,7 @@ namespace ZendeRio
         {
             Greska = "ne";
             string sifr = "";
-            int ulaz = 0, izlaz = 0;
+            int kolicina = 0, izdato = 0;
             string sql = "declare @BP int set @BP = 1 " +
                 "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() + " " +
                 "declare @ZaSkl int set @ZaSkl = " + ZaSkl.ToString() + " " +
@@ -652,8 +652,8 @@ namespace ZendeRio
                 if (myReader.Read() && Greska == "ne")
                 {
                     sifr = myReader["SifraMat"].ToString();
-                    ulaz = (int)myReader["Količina"];
-                    izlaz = (int)myReader["Izdato"];
+                    kolicina = (int)myReader["Količina"];
+                    izdato = (int)myReader["Izdato"];
                 }
                 else
                 {
@@ -686,9 +686,9 @@ namespace ZendeRio
 
             if (sifr != "" && Greska == "ne")
             {
-                if (ulaz - int.Parse(nudKolicina.Value.ToString()) >= 0 && int.Parse(nudKolicina.Value.ToString()) <= int.Parse(nudKolicina.Maximum.ToString()))
+                if (kolicina - int.Parse(nudKolicina.Value.ToString()) >= 0 && int.Parse(nudKolicina.Value.ToString()) <= int.Parse(nudKolicina.Maximum.ToString()))
                 {
-                    DODAJ(sifr, ulaz, izlaz, int.Parse(nudKolicina.Value.ToString()), "izmijeni");
+                    DODAJ(sifr, kolicina, izdato, int.Parse(nudKolicina.Value.ToString()), "izmijeni");
                 }
                 else
                 {
@@ -726,34 +726,34 @@ namespace ZendeRio
 
         private void IdiNaRed(string sif)
         {
-            int bdsps = 0;
-            int rdsps = -1;
+            int stranica = 0;
+            int red = -1;
             foreach (DataTable dt in tabele)
             {
                 foreach (DataRow dr1 in dt.Rows)
                 {
                     if (dr1[0].ToString() == sif)
                     {
-                        rdsps = dt.Rows.IndexOf(dr1);
-                        bdsps = tabele.IndexOf(dt);
+                        red = dt.Rows.IndexOf(dr1);
+                        stranica = tabele.IndexOf(dt);
                     }
                 }
             }
 
-            if (rdsps != -1)
+            if (red != -1)
             {
-                bs.Position = bdsps;
-                dgSpisak.Rows[rdsps].Selected = true;
+                bs.Position = stranica;
+                dgSpisak.Rows[red].Selected = true;
                 dgSpisak.FirstDisplayedScrollingRowIndex = dgSpisak.SelectedRows[0].Index;
-                tbSifra.Text = dgSpisak.Rows[rdsps].Cells[0].Value.ToString();
-                tbBCA.Text = dgSpisak.Rows[rdsps].Cells[1].Value.ToString();
-                tbArtikal.Text = dgSpisak.Rows[rdsps].Cells[2].Value.ToString();
+                tbSifra.Text = dgSpisak.Rows[red].Cells[0].Value.ToString();
+                tbBCA.Text = dgSpisak.Rows[red].Cells[1].Value.ToString();
+                tbArtikal.Text = dgSpisak.Rows[red].Cells[2].Value.ToString();
 
-                nudKolicina.Maximum = int.Parse(dgSpisak.Rows[rdsps].Cells[3].Value.ToString());
-                if (int.Parse(dgSpisak.Rows[rdsps].Cells[4].Value.ToString()) > nudKolicina.Maximum)
+                nudKolicina.Maximum = int.Parse(dgSpisak.Rows[red].Cells[3].Value.ToString());
+                if (int.Parse(dgSpisak.Rows[red].Cells[4].Value.ToString()) > nudKolicina.Maximum)
                 { nudKolicina.Value = decimal.Parse(nudKolicina.Maximum.ToString()); }
                 else
-                { nudKolicina.Value = decimal.Parse(dgSpisak.Rows[rdsps].Cells[4].Value.ToString()); }
+                { nudKolicina.Value = decimal.Parse(dgSpisak.Rows[red].Cells[4].Value.ToString()); }
             }
             else
             { MSG.ShowDialog("Traženi podatak: " + sif + " ne postoji!", Resources.nobc, Color.Red, Resources.Error64, "Greška!"); }
@@ -765,7 +765,7 @@ namespace ZendeRio
             {
                 Greska = "ne";
                 string sifr = "";
-                int ulaz = 0, izlaz = 0;
+                int kolicina = 0, izdato = 0;
 
                 string sql = "declare @BP int set @BP = 1 " +
                 "declare @OdSkl int set @OdSkl = " + OdSkl.ToString() + " " +
@@ -797,8 +797,8 @@ namespace ZendeRio
                     if (myReader.Read() && Greska == "ne")
                     {
                         sifr = myReader["SifraMat"].ToString();
-                        ulaz = (int)myReader["Količina"];
-                        izlaz = (int)myReader["Izdato"];
+                        kolicina = (int)myReader["Količina"];
+                        izdato = (int)myReader["Izdato"];
                     }
                     else
                     {
@@ -823,8 +823,8 @@ namespace ZendeRio
 
                 if (sifr != "" && Greska == "ne")
                 {
-                    if (ulaz - izlaz > 0 && ulaz - (izlaz + 1) >= 0)
-                    { DODAJ(sifr, ulaz, izlaz, 1, "dodaj"); }
+                    if (kolicina - izdato > 0 && kolicina - (izdato + 1) >= 0)
+                    { DODAJ(sifr, kolicina, izdato, 1, "dodaj"); }
                     else
                     {
                         MSG.ShowDialog("Pokušavate izdati više artikala nego je na računu!" + Environment.NewLine + "Vratite višak na policu!",
@@ -853,9 +853,9 @@ namespace ZendeRio
 
         private void bgwZavrsi_DoWork(object sender, DoWorkEventArgs e)
         {
-            int BrojZaglavlja = 0, Referenca = 0;
-            string sqlCheckSrv = "", sqlRefS = "";
-            SqlCommand sqlCheckSrvCmd, sqlRefSCmd;
+            int BrojZaglavlja = 0, Neknjizenih = 0;
+            string sqlCheckSrv = "", sqlNeknjizen = "";
+            SqlCommand sqlCheckSrvCmd, sqlNeknjizenCmd;
 
             switch (Opcija)
             {
@@ -868,7 +868,7 @@ namespace ZendeRio
                         "DECLARE @BI int SET @BI = " + BI.ToString() + Environment.NewLine +
                         "SELECT COUNT(BrojOtprem) FROM MOTPREM WHERE BrojPoduzeca = @BP AND GodinaKnj = @GK AND BrojSklad = @OdSkl AND " +
                         "ŠifraKom = @ZaSkl AND BrojOtprem = @BI";
-                    sqlRefS = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
+                    sqlNeknjizen = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
                         "DECLARE @OdSkl int SET @OdSkl = " + SSkl.ToString() + Environment.NewLine +
                         "DECLARE @ZaSkl int SET @ZaSkl = " + ZaSkl.ToString() + Environment.NewLine +
                         "DECLARE @GK int SET @GK = " + DateTime.Now.Year.ToString() + Environment.NewLine +
@@ -886,7 +886,7 @@ namespace ZendeRio
                         "DECLARE @BI int SET @BI = " + BI.ToString() + Environment.NewLine +
                         "SELECT COUNT(BrojOtprem) FROM ROTPREM WHERE BrojPoduzeca = @BP AND GodinaKnj = @GK AND DatumOtprem = @DT AND BrojSklad = @OdSkl AND " +
                         "ŠifraKom = @ZaSkl AND BrojOtprem = @BI";
-                    sqlRefS = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
+                    sqlNeknjizen = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
                         "DECLARE @OdSkl int SET @OdSkl = " + SSkl.ToString() + Environment.NewLine +
                         "DECLARE @ZaSkl int SET @ZaSkl = " + ZaSkl.ToString() + Environment.NewLine +
                         "DECLARE @GK int SET @GK = " + DateTime.Now.Year.ToString() + Environment.NewLine +
@@ -904,7 +904,7 @@ namespace ZendeRio
                         "DECLARE @BI int SET @BI = " + BI.ToString() + Environment.NewLine +
                         "SELECT COUNT(BrojPrimop) FROM MPRIMOP WHERE BrojPoduzeca = @BP AND GodinaKnj = @GK AND SifSklad1 = @OdSkl AND " +
                         "SifSklad2 = @ZaSkl AND BrojPrimop = @BI AND Knjižen = 0";
-                    sqlRefS = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
+                    sqlNeknjizen = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
                         "DECLARE @OdSkl int SET @OdSkl = " + SSkl.ToString() + Environment.NewLine +
                         "DECLARE @ZaSkl int SET @ZaSkl = " + ZaSkl.ToString() + Environment.NewLine +
                         "DECLARE @GK int SET @GK = " + DateTime.Now.Year.ToString() + Environment.NewLine +
@@ -922,7 +922,7 @@ namespace ZendeRio
                         "DECLARE @BI int SET @BI = " + BI.ToString() + Environment.NewLine +
                         "SELECT COUNT(BrojOtprem) FROM MOtpremDiskont WHERE BrojPoduzeca = @BP AND GodinaKnj = @GK AND BrojSklad = @OdSkl AND " +
                         "ŠifraKom = @ZaSkl AND BrojOtprem = @BI";
-                    sqlRefS = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
+                    sqlNeknjizen = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
                         "DECLARE @OdSkl int SET @OdSkl = " + SSkl.ToString() + Environment.NewLine +
                         "DECLARE @ZaSkl int SET @ZaSkl = " + ZaSkl.ToString() + Environment.NewLine +
                         "DECLARE @GK int SET @GK = " + DateTime.Now.Year.ToString() + Environment.NewLine +
@@ -934,9 +934,9 @@ namespace ZendeRio
             }
 
             sqlCheckSrvCmd = new SqlCommand(sqlCheckSrv, konr);
-            sqlRefSCmd = new SqlCommand(sqlRefS, konr);
+            sqlNeknjizenCmd = new SqlCommand(sqlNeknjizen, konr);
             sqlCheckSrvCmd.Parameters.AddWithValue("@DTD", DTD ?? "");
-            sqlRefSCmd.Parameters.AddWithValue("@DTD", DTD ?? "");
+            sqlNeknjizenCmd.Parameters.AddWithValue("@DTD", DTD ?? "");
 
             try
             { konr.Open(); }
@@ -951,7 +951,7 @@ namespace ZendeRio
                 BrojZaglavlja = (int)sqlCheckSrvCmd.ExecuteScalar();
 
                 if (BrojZaglavlja == 1)
-                { Referenca = (int)sqlRefSCmd.ExecuteScalar(); }
+                { Neknjizenih = (int)sqlNeknjizenCmd.ExecuteScalar(); }
             }
             catch (Exception ex)
             {
@@ -972,7 +972,7 @@ namespace ZendeRio
             {
                 if (BrojZaglavlja == 1)
                 {
-                    if (Referenca == 1)
+                    if (Neknjizenih == 1)
                     { Prebaci(1, BI, int.Parse(DateTime.Now.Year.ToString()), OdSkl, ZaSkl, Broj); }
                     else
                     {
@@ -1266,7 +1266,7 @@ namespace ZendeRio
             Greska = "ne";
             string SqlSrv = "";
             string SqlLoc = "";
-            string rez = "";
+            string Tabela = "";
 
             switch (Opcija)
             {
@@ -1289,7 +1289,7 @@ namespace ZendeRio
                             "DECLARE @BI int SET @BI = " + BInt + " " + Environment.NewLine +
                             "DECLARE @DT datetime SET @DT = @DTD" + Environment.NewLine +
                             "DELETE FROM MOTPREMS WHERE BrojPoduzeca = @BP AND BrojOtprem = @BI AND GodinaKnj = @GK AND BrojSklad = @OdSkl";
-                    rez = "dbo.MOTPREMS";
+                    Tabela = "dbo.MOTPREMS";
                     break;
                 case 2:
                     SqlLoc = "DECLARE @BP int set @BP = " + BPr.ToString() + " " + Environment.NewLine +
@@ -1310,7 +1310,7 @@ namespace ZendeRio
                             "DECLARE @BI int SET @BI = " + BInt + " " + Environment.NewLine +
                             "DECLARE @DT datetime SET @DT = @DTD" + Environment.NewLine +
                             "DELETE FROM ROTPREMS WHERE BrojPoduzeca = @BP AND BrojOtprem = @BI AND GodinaKnj = @GK AND BrojSklad = @OdSkl AND DatumOtprem = @DT";
-                    rez = "dbo.ROTPREMS";
+                    Tabela = "dbo.ROTPREMS";
                     break;
                 case 3:
                     SqlLoc = "DECLARE @BP int set @BP = " + BPr.ToString() + " " + Environment.NewLine +
@@ -1331,7 +1331,7 @@ namespace ZendeRio
                             "DECLARE @BI int SET @BI = " + BInt + " " + Environment.NewLine +
                             "DECLARE @DT datetime SET @DT = @DTD" + Environment.NewLine +
                             "DELETE FROM MPRIMOPS WHERE BrojPoduzeca = @BP AND BrojPrimop = @BI AND GodinaKnj = @GK AND BrojSklad = @OdSkl";
-                    rez = "dbo.MPRIMOPS";
+                    Tabela = "dbo.MPRIMOPS";
                     break;
                 case 4:
                     SqlLoc = "DECLARE @BP int set @BP = " + BPr.ToString() + " " + Environment.NewLine +
@@ -1352,7 +1352,7 @@ namespace ZendeRio
                             "DECLARE @BI int SET @BI = " + BInt + " " + Environment.NewLine +
                             "DECLARE @DT datetime SET @DT = @DTD" + Environment.NewLine +
                             "DELETE FROM MOtpremDiskontS WHERE BrojPoduzeca = @BP AND BrojOtprem = @BI AND GodinaKnj = @GK AND BrojSklad = @OdSkl";
-                    rez = "dbo.MOtpremDiskontS";
+                    Tabela = "dbo.MOtpremDiskontS";
                     break;
             }
 
@@ -1382,7 +1382,7 @@ namespace ZendeRio
 
                 using (SqlBulkCopy blkCopy = new SqlBulkCopy(konr, SqlBulkCopyOptions.Default, transakcija))
                 {
-                    blkCopy.DestinationTableName = rez;
+                    blkCopy.DestinationTableName = Tabela;
 
                     for (int j = 0; j < SRD.FieldCount; j++)
                     { blkCopy.ColumnMappings.Add(SRD.GetName(j).ToString(), SRD.GetName(j).ToString()); }
@@ -1433,11 +1433,11 @@ namespace ZendeRio
         {
             if (tx.Text.Length > 0)
             {
-                int WIDTH = 100;
+                int velicina = 100;
                 using (Graphics g = tx.CreateGraphics())
                 {
 
-                    for (int i = 1; i <= WIDTH; i++)
+                    for (int i = 1; i <= velicina; i++)
                     {
                         using (Font testFont = new Font(tx.Font.FontFamily, i))
                         {
@@ -1446,18 +1446,18 @@ namespace ZendeRio
                             {
                                 if (size.Height > tx.Height)
                                 {
-                                    WIDTH = i - 1;
+                                    velicina = i - 1;
                                     break;
                                 }
                             }
                             catch (System.ComponentModel.Win32Exception)
                             {
-                                WIDTH = 20;
+                                velicina = 20;
                             }
                         }
                     }
                 }
-                tx.Font = new Font(tx.Font.FontFamily, WIDTH);
+                tx.Font = new Font(tx.Font.FontFamily, velicina);
             }
         }
 
