@@ -333,13 +333,13 @@ namespace ZendeRio
                                         CheckForIllegalCrossThreadCalls = false;
                                         bgwUcitaj.RunWorkerAsync();
                                     }
-                                    else { MSG.ShowDialog("Dokument otpremnica broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text.ToString() + " je već završena!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
+                                    else { MSG.ShowDialog("Dokument otpremnica broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text + " je već završena!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
                                 }
-                                else { MSG.ShowDialog("Dokument broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text.ToString() + " je već u izradi!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
+                                else { MSG.ShowDialog("Dokument broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text + " je već u izradi!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
                             }
-                            else { MSG.ShowDialog("Dokument broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text.ToString() + " je proknjižen!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
+                            else { MSG.ShowDialog("Dokument broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text + " je proknjižen!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
                         }
-                        else { MSG.ShowDialog("Dokument broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text.ToString() + " ne postoji u udaljenoj bazi!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
+                        else { MSG.ShowDialog("Dokument broj: " + tbUcitajRacun.Text + " za " + tbKupac.Text + " ne postoji u udaljenoj bazi!", Resources.nobc, System.Drawing.Color.DarkRed, Resources.Stop64, "Stop!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
                     }
                     catch (Exception postojie) { MSG.ShowDialog("Greška u komandi provjere računa!" + Environment.NewLine + postojie, Resources.nobc, System.Drawing.Color.Red, Resources.Error64, "Greška!"); tbUcitajRacun.Clear(); tbUcitajRacun.Focus(); }
                     try { konr.Close(); }

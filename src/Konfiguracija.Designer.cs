@@ -363,7 +363,7 @@ namespace ZendeRio
             {
                 if (tbPass.Text != StringCipher.Decrypt(Prijava.ADM, Prijava.CryptPass))
                 {
-                    MSG.ShowDialog("Lozinka nije ispravna!", (System.IO.Stream)Properties.Resources.nobc, Color.DarkRed, (System.Drawing.Image)Properties.Resources.Stop64, "Stop!");
+                    MSG.ShowDialog("Lozinka nije ispravna!", Properties.Resources.nobc, Color.DarkRed, Properties.Resources.Stop64, "Stop!");
                     Close();
                 }
                 else
@@ -402,7 +402,7 @@ namespace ZendeRio
 
         private void btnSpremiKonfiguraciju_Click(object sender, EventArgs e)
         {
-            if (Prompt.ShowDialog("Da li stvarno želite snimiti izmjene u datoteku " + Prijava.ConfigFile.ToString() + "?", "Da, želim.", "Ne, ne želim.") == 1)
+            if (Prompt.ShowDialog("Da li stvarno želite snimiti izmjene u datoteku " + Prijava.ConfigFile + "?", "Da, želim.", "Ne, ne želim.") == 1)
             {
                 try
                 {
@@ -410,12 +410,12 @@ namespace ZendeRio
 
 
                     System.IO.File.WriteAllLines(Prijava.ConfigFile, lines);
-                    MSG.ShowDialog("Podaci su uspješno snimljeni u datoteku ''" + Prijava.ConfigFile.ToString() + "''.", Properties.Resources.beep, Color.Blue, (System.Drawing.Image)Properties.Resources.Information64, "Informacija");
+                    MSG.ShowDialog("Podaci su uspješno snimljeni u datoteku ''" + Prijava.ConfigFile + "''.", Properties.Resources.beep, Color.Blue, Properties.Resources.Information64, "Informacija");
                 }
 
                 catch (Exception ex)
                 {
-                    MSG.ShowDialog("Greška u proceduri snimanja konfiguracije: " + Environment.NewLine + ex.Message, (System.IO.Stream)Properties.Resources.nobc, Color.Red, (System.Drawing.Image)Properties.Resources.Error64, "Greška!");
+                    MSG.ShowDialog("Greška u proceduri snimanja konfiguracije: " + Environment.NewLine + ex.Message, Properties.Resources.nobc, Color.Red, Properties.Resources.Error64, "Greška!");
 
                 }
 
@@ -549,7 +549,7 @@ namespace ZendeRio
                 }
                 catch (Exception ee)
                 {
-                    MSG.ShowDialog("Greška spajanja: " + Environment.NewLine + ee.Message, Properties.Resources.nobc, Color.Red, (System.Drawing.Image)Properties.Resources.Error64, "Greška!");
+                    MSG.ShowDialog("Greška spajanja: " + Environment.NewLine + ee.Message, Properties.Resources.nobc, Color.Red, Properties.Resources.Error64, "Greška!");
                 }
 
 
@@ -569,16 +569,16 @@ namespace ZendeRio
                     myres = q.ExecuteNonQuery().ToString();
                     if (myres != "0")
                     {
-                        MSG.ShowDialog("Uspješno pobrisano " + myres + " dokumenata.", ZendeRio.Properties.Resources.beep, Color.Blue, (System.Drawing.Image)Properties.Resources.Information64, "Informacija");
+                        MSG.ShowDialog("Uspješno pobrisano " + myres + " dokumenata.", ZendeRio.Properties.Resources.beep, Color.Blue, Properties.Resources.Information64, "Informacija");
                     }
                     else
                     {
-                        MSG.ShowDialog("Nije pronađen niti jedan dokument koji je stariji od 14 dana.", ZendeRio.Properties.Resources.beep, Color.Blue, (System.Drawing.Image)Properties.Resources.Information64, "Informacija");
+                        MSG.ShowDialog("Nije pronađen niti jedan dokument koji je stariji od 14 dana.", ZendeRio.Properties.Resources.beep, Color.Blue, Properties.Resources.Information64, "Informacija");
                     }
                 }
                 catch (Exception ex)
                 {
-                    MSG.ShowDialog("Greška u proceduri brisanja dokumenata: " + Environment.NewLine + ex.Message, Properties.Resources.nobc, Color.Red, (System.Drawing.Image)Properties.Resources.Error64, "Greška!");
+                    MSG.ShowDialog("Greška u proceduri brisanja dokumenata: " + Environment.NewLine + ex.Message, Properties.Resources.nobc, Color.Red, Properties.Resources.Error64, "Greška!");
 
                 }
                 try
@@ -587,7 +587,7 @@ namespace ZendeRio
                 }
                 catch (Exception xe)
                 {
-                    MSG.ShowDialog("Greška prekida: " + Environment.NewLine + xe.Message, Properties.Resources.nobc, Color.Red, (System.Drawing.Image)Properties.Resources.Error64, "Greška!");
+                    MSG.ShowDialog("Greška prekida: " + Environment.NewLine + xe.Message, Properties.Resources.nobc, Color.Red, Properties.Resources.Error64, "Greška!");
 
 
                 }

@@ -20,15 +20,15 @@ namespace ZendeRio
 
         public static string ConfigFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\configOvSkl.ini";
         public static string CryptPass = "CRYPT_PASSWORD_PLACEHOLDER";
-        public static string RServer = File.ReadAllLines(ConfigFile)[0].Substring(File.ReadAllLines(ConfigFile)[0].IndexOf("/") + 1).ToString();
-        public static string LServer = File.ReadAllLines(ConfigFile)[1].Substring(File.ReadAllLines(ConfigFile)[1].IndexOf("/") + 1).ToString();
-        public static string RBaza = File.ReadAllLines(ConfigFile)[2].Substring(File.ReadAllLines(ConfigFile)[2].IndexOf("/") + 1).ToString();
-        public static string DBUSR = File.ReadAllLines(ConfigFile)[3].Substring(File.ReadAllLines(ConfigFile)[3].IndexOf("/") + 1).ToString();
-        public static string DBP = File.ReadAllLines(ConfigFile)[4].Substring(File.ReadAllLines(ConfigFile)[4].IndexOf("/") + 1).ToString();
+        public static string RServer = File.ReadAllLines(ConfigFile)[0].Substring(File.ReadAllLines(ConfigFile)[0].IndexOf("/") + 1);
+        public static string LServer = File.ReadAllLines(ConfigFile)[1].Substring(File.ReadAllLines(ConfigFile)[1].IndexOf("/") + 1);
+        public static string RBaza = File.ReadAllLines(ConfigFile)[2].Substring(File.ReadAllLines(ConfigFile)[2].IndexOf("/") + 1);
+        public static string DBUSR = File.ReadAllLines(ConfigFile)[3].Substring(File.ReadAllLines(ConfigFile)[3].IndexOf("/") + 1);
+        public static string DBP = File.ReadAllLines(ConfigFile)[4].Substring(File.ReadAllLines(ConfigFile)[4].IndexOf("/") + 1);
         public static string ADM = "ENCRYPTED_ACCOUNT_PLACEHOLDER";
         public static string ADS = "ENCRYPTED_PASSWORD_PLACEHOLDER";
-        public static bool TabMode = Convert.ToBoolean(Int32.Parse(File.ReadAllLines(ConfigFile)[5].Substring(File.ReadAllLines(ConfigFile)[5].IndexOf("/") + 1).ToString()));
-        public static int BrojRedova = Convert.ToInt32(Int32.Parse(File.ReadAllLines(ConfigFile)[6].Substring(File.ReadAllLines(ConfigFile)[6].IndexOf("/") + 1).ToString()));
+        public static bool TabMode = Convert.ToBoolean(Int32.Parse(File.ReadAllLines(ConfigFile)[5].Substring(File.ReadAllLines(ConfigFile)[5].IndexOf("/") + 1)));
+        public static int BrojRedova = Int32.Parse(File.ReadAllLines(ConfigFile)[6].Substring(File.ReadAllLines(ConfigFile)[6].IndexOf("/") + 1));
         public static string konlText = "user id=" + DBUSR + ";password=" + StringCipher.Decrypt(DBP, CryptPass) + ";server=" + LServer + ";Trusted_Connection=no;database=BAZA; connection timeout=10;";
         public static string konrText = "user id=" + DBUSR + ";password=" + StringCipher.Decrypt(DBP, CryptPass) + ";server=" + RServer + "; Trusted_Connection=no;database=" + RBaza + "; connection timeout=10;";
         public static string kondText = "user id=" + DBUSR + ";password=" + StringCipher.Decrypt(DBP, CryptPass) + ";server=" + LServer + ";Trusted_Connection=no;database=BAZA; connection timeout=100;";

@@ -348,7 +348,7 @@ namespace ZendeRio
             }
             if (Sifra != "" && Greska == "ne")
             {
-                int index = -1; index = dgPrijenosnica.Rows.Cast<DataGridViewRow>().Where(r =>
+                int index = dgPrijenosnica.Rows.Cast<DataGridViewRow>().Where(r =>
                 r.Cells[0].Value.ToString().Equals(Sifra)).First().Index;
                 dgPrijenosnica.Rows[index].Selected = true;
                 dgPrijenosnica.FirstDisplayedScrollingRowIndex = dgPrijenosnica.SelectedRows[0].Index;
@@ -751,7 +751,7 @@ namespace ZendeRio
                                 ZendeRio.Properties.Resources.Error64, "Greška!");
                             Greska = "da";
                         }
-                        int index = -1; index = dgPrijenosnica.Rows.Cast<DataGridViewRow>().Where(r =>
+                        int index = dgPrijenosnica.Rows.Cast<DataGridViewRow>().Where(r =>
                         r.Cells[0].Value.ToString().Equals(Sif)).First().Index;
                         dgPrijenosnica.Rows[index].Selected = true;
                         dgPrijenosnica.FirstDisplayedScrollingRowIndex = dgPrijenosnica.SelectedRows[0].Index;
@@ -1133,7 +1133,6 @@ namespace ZendeRio
         {
             Greska = "ne";
             string SqlSC = "";
-            string SqlSCI = "";
             string SqlDB = "";
             SqlCommand sqlCommand;
             SqlCommand sqlCommandd;
@@ -1272,7 +1271,7 @@ namespace ZendeRio
                     bulkCopy.DestinationTableName = Tabela;
                     for (int i = 0; i < reader.FieldCount; i++)
                     {
-                        bulkCopy.ColumnMappings.Add(reader.GetName(i).ToString(), reader.GetName(i).ToString());
+                        bulkCopy.ColumnMappings.Add(reader.GetName(i), reader.GetName(i));
                     }
                     try
                     {
@@ -1473,7 +1472,7 @@ namespace ZendeRio
         {
             if (Greska == "ne")
             {
-                string SQLKontrola = ""; SqlConnection Kon; SqlCommand WKA;
+                string SQLKontrola = ""; SqlCommand WKA;
                 SQLKontrola = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
                     "DECLARE @OdSkl int SET @OdSkl = " + OdSkl.ToString() + Environment.NewLine +
                     "DECLARE @ZaSkl int SET @ZaSkl = " + ZaSkl.ToString() + Environment.NewLine +

@@ -113,12 +113,12 @@ namespace ZendeRio
                     using (var dataAdapter = new SqlDataAdapter(sqlCmd))
                     {
                         dtInit.Clear();
-                        dataAdapter.Fill(dtInit); ;
+                        dataAdapter.Fill(dtInit);
                         dataAdapter.Dispose();
                     }
                 }
                 catch (Exception ex)
-                { MSG.ShowDialog("Greška Query: " + ex.Message, Resources.nobc, Color.Red, Resources.Error64, "Greška!"); ; }
+                { MSG.ShowDialog("Greška Query: " + ex.Message, Resources.nobc, Color.Red, Resources.Error64, "Greška!"); }
 
                 try
                 {
@@ -973,7 +973,7 @@ namespace ZendeRio
                 if (BrojZaglavlja == 1)
                 {
                     if (Neknjizenih == 1)
-                    { Prebaci(1, BI, int.Parse(DateTime.Now.Year.ToString()), OdSkl, ZaSkl, Broj); }
+                    { Prebaci(1, BI, DateTime.Now.Year, OdSkl, ZaSkl, Broj); }
                     else
                     {
                         Greska = "da";
@@ -1161,12 +1161,10 @@ namespace ZendeRio
 
         private void Zavrsi()
         {
-            String host;
-            host = Prijava.RServer;
             PingReply reply = null;
             using (Ping myPing = new Ping())
             {
-                try { reply = myPing.Send(host); }
+                try { reply = myPing.Send(Prijava.RServer); }
                 catch (Exception) { } // bez mreže se ime ne razrješava: nije povezan
             }
 
@@ -1385,7 +1383,7 @@ namespace ZendeRio
                     blkCopy.DestinationTableName = Tabela;
 
                     for (int j = 0; j < SRD.FieldCount; j++)
-                    { blkCopy.ColumnMappings.Add(SRD.GetName(j).ToString(), SRD.GetName(j).ToString()); }
+                    { blkCopy.ColumnMappings.Add(SRD.GetName(j), SRD.GetName(j)); }
 
                     try
                     {
