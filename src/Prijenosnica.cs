@@ -825,7 +825,7 @@ namespace ZendeRio
         }
         private void tbBC_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return && tbBC.Text.Trim() != "" || e.KeyCode == Keys.Return && tbBC.Text.Trim() != "")
+            if (e.KeyCode == Keys.Enter && tbBC.Text.Trim() != "" || e.KeyCode == Keys.Return && tbBC.Text.Trim() != "")
             {
                 Greska = "ne";
                 string Sifra = ""; int Kolicina, IZD; Kolicina = 0; IZD = 0;

@@ -393,7 +393,7 @@ namespace ZendeRio
 
         private void nudKolicina_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return || e.KeyData == Keys.Tab)
+            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Enter || e.KeyData == Keys.Tab)
             { btnSpremi.Focus(); }
             else if (e.KeyCode == Keys.Escape)
             {
@@ -761,7 +761,7 @@ namespace ZendeRio
 
         private void tbBC_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.KeyCode == Keys.Enter && tbBC.Text.Trim() != "") || (e.KeyCode == Keys.Enter && tbBC.Text.Trim() != ""))
+            if ((e.KeyCode == Keys.Enter && tbBC.Text.Trim() != "") || (e.KeyCode == Keys.Return && tbBC.Text.Trim() != ""))
             {
                 Greska = "ne";
                 string sifr = "";
