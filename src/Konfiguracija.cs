@@ -565,8 +565,7 @@ namespace ZendeRio
                         konl);
                 try
                 {
-                    string myres = "";
-                    myres = q.ExecuteNonQuery().ToString();
+                    string myres = q.ExecuteNonQuery().ToString();
                     if (myres != "0")
                     {
                         MSG.ShowDialog("Uspješno pobrisano " + myres + " dokumenata.", ZendeRio.Properties.Resources.beep, Color.Blue, Properties.Resources.Information64, "Informacija");
