@@ -114,6 +114,7 @@ namespace ZendeRio
             prompt.Controls.Add(txtPoruka);
 
             prompt.ShowDialog();
+            prompt.Dispose();
         }
 
     }

@@ -70,6 +70,7 @@ namespace ZendeRio
             prompt.Controls.Add(btnNE);
             prompt.Controls.Add(Info);
             prompt.ShowDialog();
+            prompt.Dispose();
 
             return odluka;
         }

@@ -172,6 +172,7 @@ namespace ZendeRio
             promptdel.Controls.Add(btnNE);
             promptdel.Controls.Add(Info);
             promptdel.ShowDialog();
+            promptdel.Dispose();
 
             return odluka;
         }

@@ -115,6 +115,7 @@ namespace ZendeRio
             fltpretraga.Controls.Add(tbBarCode);
 
             fltpretraga.ShowDialog();
+            fltpretraga.Dispose();
 
             return (odluka, bcd);
         }
