@@ -550,6 +550,8 @@ namespace ZendeRio
                 catch (Exception ee)
                 {
                     MSG.ShowDialog("Greška spajanja: " + Environment.NewLine + ee.Message, Properties.Resources.nobc, Color.Red, Properties.Resources.Error64, "Greška!");
+                    Close();
+                    return;
                 }
 
 

@@ -109,7 +109,7 @@ namespace ZendeRio
                 catch (Exception ex)
                 {
                     MSG.ShowDialog("Greška spajanja: " + ex.Message, Properties.Resources.nobc, Color.Red, Properties.Resources.Error64, "Greška!");
-
+                    return;
                 }
                 try
                 {
