@@ -572,8 +572,10 @@ namespace ZendeRio
             else
             {
                 MSG.ShowDialog("Dokument nije prebačen, pokušajte ponovno!" + Environment.NewLine + "Greška: " + Environment.NewLine + greska, Resources.nobc, System.Drawing.Color.Orange, Resources.Warning64, "Upozorenje!");
+                btnUcitajRacun.Text = "Učitaj račun";
                 gbSifarnici.Enabled = true;
                 gbSpisak.Enabled = true;
+                bnSpisak.Enabled = true;
                 PopuniInit(0, Opcija, SSkl);
                 PopuniDT();
                 tbKupac.Clear();
