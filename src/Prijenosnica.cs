@@ -1376,7 +1376,7 @@ namespace ZendeRio
                         "DECLARE @GK int SET @GK = " + DateTime.Now.Year.ToString() + Environment.NewLine +
                         "DECLARE @DT datetime SET @DT = @DTD" + Environment.NewLine +
                         "DECLARE @BI int SET @BI = " + BI.ToString() + Environment.NewLine +
-                        "SELECT COUNT(BrojPrimop) FROM MPRIMOP WHERE BrojPoduzeca = @BP AND GodinaKnj = @GK AND SifSklad1 = @OdSkl AND SifSklad2 = @ZaSkl AND BrojPrimop = @BI AND Knjižen = 0";
+                        "SELECT COUNT(BrojPrimop) FROM MPRIMOP WHERE BrojPoduzeca = @BP AND GodinaKnj = @GK AND SifSklad1 = @OdSkl AND SifSklad2 = @ZaSkl AND BrojPrimop = @BI";
                     SqlP1 = "DECLARE @BP int SET @BP = 1" + Environment.NewLine +
                         "DECLARE @OdSkl int SET @OdSkl = " + SSkl.ToString() + Environment.NewLine +
                         "DECLARE @ZaSkl int SET @ZaSkl = " + ZaSkl.ToString() + Environment.NewLine +
