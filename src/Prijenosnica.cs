@@ -1669,7 +1669,9 @@ namespace ZendeRio
                         }
                     }
                 }
+                System.Drawing.Font stari = tx.Font;
                 tx.Font = new System.Drawing.Font(tx.Font.FontFamily, size);
+                if (tx.Font != stari) stari.Dispose(); // jednak font kontrola ne preuzima
             }
         }
         private void tbArtikal_TextChanged(object sender, EventArgs e)

@@ -1455,7 +1455,9 @@ namespace ZendeRio
                         }
                     }
                 }
+                Font stari = tx.Font;
                 tx.Font = new Font(tx.Font.FontFamily, velicina);
+                if (tx.Font != stari) stari.Dispose(); // jednak font kontrola ne preuzima
             }
         }
 
